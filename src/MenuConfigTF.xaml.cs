@@ -1,0 +1,27 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using DRAROTEC.Touch.Managers;
+using DRAROTEC.Touch.Windows.Controls.UserControls;
+using DRAROTEC.Data;
+using DRAROTEC.Windows;
+using DRAROTEC.Touch.Windows;
+
+namespace DRAROTEC.Touch.TouchFlowManager
+{
+    /// <summary>
+    /// This is the configuring "main page" of the entire application. From here all other configuring
+    /// pages are accessible.
+    /// </summary>
+    public partial class MenuConfigTF : Page
+    {
+        /// <summary>
+        /// Only loads the layout; neither this constructor nor the markup attaches handlers to the
+        /// links.
+        /// </summary>
+        public MenuConfigTF()
+        {
+            InitializeComponent();
+        }
+    }
+}

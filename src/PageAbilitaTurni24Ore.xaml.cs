@@ -1,0 +1,134 @@
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using DRAROTEC.Common;
+using DRAROTEC.Touch.Data;
+using DRAROTEC.Touch.Data.DAL;
+using DRAROTEC.Touch.Resources.Properties;
+using DRAROTEC.Touch.Windows.Controls;
+using DRAROTEC.Touch.Windows.Controls.UserControls;
+using DRAROTEC.Windows;
+using Xceed.Wpf.DataGrid;
+using Xceed.Wpf.Toolkit;
+using System.Text;
+
+namespace DRAROTEC.Touch.TouchFlowManager
+{
+    /// <summary>
+    /// Interaction logic for PageAbilitaTurni24Ore.xaml
+    /// </summary>
+    public partial class PageAbilitaTurni24Ore : Page
+    {
+        /// <summary>
+        /// Loads the stored UI state and binds the page to the Turni24OreEnabled behavior. Load
+        /// errors are shown only after the page is set up, so a load problem does not stop the page
+        /// from opening.
+        /// </summary>
+        public PageAbilitaTurni24Ore()
+        {            
+            InitializeComponent();
+            StringBuilder sbErrors = new StringBuilder();
+
+            App.ThisApp.HandleData.LoadUIControlsState(sbErrors, null);
+
+            Behavior beh24H = App.ThisApp.HandleData.UIControlsState.GetBehavior(BehaviorIDs.Turni24OreEnabled);
+            // When the stored state has no entry, a disabled one flagged IsNew is created and
+            // added to UIControlsState. Later lookups then find it, and the page opens with
+            // Disable marked.
+            if (beh24H == null)
+            {
+                beh24H = new Behavior()
+                {
+                    IsNew = true,
+                    ID = BehaviorIDs.Turni24OreEnabled,
+                    Tipo = BehaviorTypes.Interrogazione,
+                    Descrizione = global::DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_DESCR_TURNI_24_ORE,
+                    Abilitato = false
+                };
+                App.ThisApp.HandleData.UIControlsState.Add(beh24H);
+            }
+            this.DataContext = beh24H;
+
+            SetSelectedOption(beh24H.Abilitato);
+
+            if (sbErrors.Length > 0)
+            {
+                App.ThisAppMainWnd.OurMessageBox(sbErrors.ToString(), MessageBoxButton.OK);
+                sbErrors.Length = 0;
+            }
+        }
+
+        private void BTN_ENABLE_VIS_Click(object sender, RoutedEventArgs e)
+        {
+            ElabScelta(true);
+        }
+
+        private void BTN_DISABLE_VIS_Click(object sender, RoutedEventArgs e)
+        {
+            ElabScelta(false);
+        }
+
+        private void PAGE_ABILITA_TURNI_24_ORE_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Escape)
+            {
+                BTN_BACK_TERMINALI.RaiseRoutedEvent(OurCmdButton.CmdBtnClickEvent);
+            }
+        }
+
+        /// <summary>
+        /// Exactly one of the two buttons carries "1" (the stored choice) and the other "0".
+        /// </summary>
+        private void SetSelectedOption(bool bEnabled)
+        {
+            if (bEnabled)
+            {
+                BTN_ENABLE_VIS.Tag = "1";
+                BTN_DISABLE_VIS.Tag = "0";
+            }
+            else
+            {
+                BTN_ENABLE_VIS.Tag = "0";
+                BTN_DISABLE_VIS.Tag = "1";
+            }
+        }
+
+        /// <summary>
+        /// Only an explicit No cancels. Any other dialog result goes on to save.
+        /// </summary>
+        private void ElabScelta(bool bEnable)
+        {
+            string strMsgOnOff = bEnable ? global::DRAROTEC.Touch.Resources.Properties.Resources.USRMSGTXT_CONF_TURNI_24_ORE_ON : global::DRAROTEC.Touch.Resources.Properties.Resources.USRMSGTXT_CONF_TURNI_24_ORE_OFF;
+            if (App.ThisAppMainWnd.OurMessageBox(strMsgOnOff, MessageBoxButton.YesNo) == MessageBoxResult.No)
+            {
+                return;
+            }
+
+            StringBuilder err = new StringBuilder();            
+            bool bRes = App.ThisApp.HandleData.UpdateEnableTurni24Ore(bEnable, err);
+            if (bRes)
+            {
+                // Clears any text the update wrote, so the success box shows only the saved notice
+                // and the restart notice.
+                err.Length = 0;
+                err.Append(global::DRAROTEC.Touch.Resources.Properties.Resources.USRMSGTXT_MEM_SET_OK).AppendLine().Append(global::DRAROTEC.Touch.Resources.Properties.Resources.USRMSGTXT_RESTART_TF);
+                App.ThisAppMainWnd.OurMessageBox(err.ToString(), MessageBoxButton.OK);
+
+                // Buttons are re-marked only after a successful save, so the marked choice always
+                // matches what was stored.
+                SetSelectedOption(bEnable);
+            }
+            else
+            {
+                // A failure that returns no text of its own still gets a generic message, so the
+                // box is never empty.
+                if (err.Length == 0)
+                {
+                    err.Append(global::DRAROTEC.Touch.Resources.Properties.Resources.USRMSGTXT_MEM_SET_FAILED);
+                }
+                App.ThisAppMainWnd.OurMessageBox(err.ToString(), MessageBoxButton.OK);
+            }
+        }
+    }
+}
