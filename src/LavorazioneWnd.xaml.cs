@@ -13,7 +13,6 @@ using System.Windows.Media;
 using System.Windows.Media.Effects;
 
 using DRAROTEC.Common.Sys;
-using DRAROTEC.Data;
 using DRAROTEC.Touch.Data;
 using DRAROTEC.Touch.Data.Utility;
 using DRAROTEC.Touch.Resources.Properties;
@@ -38,7 +37,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
       private Commessa m_COMMESSA;
       private List<VocePredefinita> m_VociCinquestelleSoloPredefinite;
       private BlurEffect m_blurEffect = new BlurEffect();
-      private Int32 m_iPrevSelectedIndex;
+      private Int32 m_iPrevSelectedIndex = -1;
       #endregion
 
       #region PROPERTIES
@@ -111,6 +110,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
          App.ThisApp.HandleData.LoadDifferenziazioneCorrente();
          CB_TIPO_SMALTO.ItemsSource = new ItemBaseList(SmaltoTypes.NessunaIndicazione);
+         SetCbTipoSmaltoSelectedItem();
 
          if (IsNuova)
             {
@@ -150,10 +150,12 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
          // Setting the selection raises CB_TIPOLAV_SelectionChanged, which fills and selects the
          // departments.
+         CB_TIPOLAV.ItemsSource = App.ThisApp.HandleData.TipologieLav;
          if (IsNuova)
             CB_TIPOLAV.SelectedItem = App.ThisApp.HandleData.TipologieLav.DefaultItem;
          else
             SetCbTipolavSelectedItem();
+         CB_STATOPRA.ItemsSource = new ItemBaseList(new[] { DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_LAV_IN_CORSO, DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_LAV_TERMINATE }, String.Empty);
          SetCbStatoPraSelectedItem(m_COMMESSA.StatoPratica);
          TXTBLK_HEADER_OPE.SetText(DRAROTEC.Touch.Resources.Properties.Resources.APPLBL_TIT_OPEXLAV, DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_PLACEHOLDER_PARAM1, DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_SELEZ);
          OURMESSAGEBOX.SetMainLayoutContainer(MAIN_LAYOUT_CONTAINER);
@@ -200,6 +202,13 @@ namespace DRAROTEC.Touch.TouchFlowManager
             CB_STATOPRA.SelectedItem = TOUCHITEMBASE;
             return;
             }
+         }
+      /// <summary>
+      /// Selects the vehicle's paint type.
+      /// </summary>
+      private void SetCbTipoSmaltoSelectedItem ()
+         {
+         CB_TIPO_SMALTO.SelectedItem = ((ItemBaseList) CB_TIPO_SMALTO.ItemsSource).FirstOrDefault(ITEM => (SmaltoTypes) ITEM.Tag == m_COMMESSA.Veicolo.TipoSmalto);
          }
       /// <summary>
       /// No matching code leaves the combo unchanged.
@@ -554,7 +563,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
             Terminale TERMINALE = LB_TERMINALI.SelectedItem as Terminale;
             if (TERMINALE != null)
                MemCorrStatus(ref TERMINALE);
-            boolRes = App.ThisApp.HandleData.DeleteCorrId(DRAROTEC.Touch.Data.Utility.DataUtility.GetCorrIdSqlCmd(CorrIdSqlCmdTypes.AssociazioniTerminaleLavoro, CorrAssociazioneTypes.TerminaleIndentificativoLavoro, String.Empty, String.Empty, m_COMMESSA.SchedaLavori.DocCod), ResultMessage);
+            boolRes = App.ThisApp.HandleData.DeleteCorrId(DRAROTEC.Touch.Data.Utility.DataUtility.GetCorrIdSqlCmd(CorrIdSqlCmdTypes.AssociazioniTerminaleLavoro, CorrAssociazioneTypes.TerminaleOperaioLavoroEffettivo, String.Empty, String.Empty, m_COMMESSA.SchedaLavori.DocCod), ResultMessage);
             foreach (Operaio2 OPERAIO in App.ThisApp.HandleData.OperaiList)
                {
                if (OPERAIO == null)
@@ -632,7 +641,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
             // An empty source is set first so the list is rebuilt with the new order from
             // GetOperaiOrderedByCorrStatus.
             LB_OPERAI.ItemsSource = new Collection<Operaio2>();
-            App.ThisApp.HandleData.OperaiList.SetHaCorrispondenzeStatus(CorrAssociazioneTypes.OperaioTerminaleLavoro, TERMINALE.TermCod.ToString(), m_COMMESSA.SchedaLavori.DocCod);
+            App.ThisApp.HandleData.OperaiList.SetHaCorrispondenzeStatus(CorrAssociazioneTypes.TerminaleOperaioLavoroEffettivo, TERMINALE.TermCod.ToString(), m_COMMESSA.SchedaLavori.DocCod);
             LB_OPERAI.ItemsSource = App.ThisApp.HandleData.GetOperaiOrderedByCorrStatus();
             }
          TXTBLK_HEADER_OPE.SetText(DRAROTEC.Touch.Resources.Properties.Resources.APPLBL_TIT_OPEXLAV, DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_PLACEHOLDER_PARAM1, TERMINALE.ItemDescr);
@@ -739,6 +748,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
          IsExistingCli = true;
          m_COMMESSA.Veicolo = VEICOLO;
          m_COMMESSA.Cliente = VEICOLO.Cliente;
+         SetCbTipoSmaltoSelectedItem();
          }
 
       /// <summary>

@@ -17,16 +17,12 @@ using DRAROTEC.Common.Sys;                     // => ExceptionsLogManager
 using DRAROTEC.Touch.Data;                     // => Utility
 using DRAROTEC.Touch.Windows;                  // => MainWnd
 using DRAROTEC.Touch.Windows.Controls.UserControls;    // => OurCmdButton
-using DRAROTEC.Touch.Resources.Properties;     // => Resources
 
 using System.Windows.Controls.Primitives;   // Rovescia
 
 using System.Collections.ObjectModel;       // Data grid 
 
-using Xceed.Wpf.DataGrid;
-
 using DRAROTEC.Windows;
-using DRAROTEC.Data;
 
 using WandCommonView;                       // => OpzioniFotoWindow
 
@@ -1170,6 +1166,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
                 prbar.Background = Brushes.Transparent;
                 this.Blur();
                 prbar.ShowDialog();
+                this.UnBlur(true);
                 if (prbar.DialogResult != null)
                 {
                     if (prbar.DialogResult == true)
@@ -1183,7 +1180,6 @@ namespace DRAROTEC.Touch.TouchFlowManager
                         }
                     }
                 }
-                this.UnBlur(true);
                 #endregion
             }
             else if (CmdBtn.Id == "ENABLE_COMPLETED")

@@ -87,7 +87,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
         {
             CAttivitaBase AttBaseSelez = CB_MANSIONE_BASE.SelectedItem as CAttivitaBase;
             if (AttBaseSelez == null) return;
-            IMG_MANS_ICON.Source = AttBaseSelez.ItemImageSource;
+            IMG_MANS_ICON.Source = (AttBaseSelez.ItemImageSource is byte[] icona) ? DRAROTEC.Media.Imaging.ImageManager.GetThumbnail(icona, 64) : null;
         }
         
         #endregion

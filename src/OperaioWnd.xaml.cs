@@ -13,13 +13,9 @@ using System.Windows.Media.Animation;
 using DRAROTEC.Touch.Data;
 using DRAROTEC.Touch.Data.Utility;
 using DRAROTEC.Windows;
-using DRAROTEC.Touch.Resources.Properties;
-using DRAROTEC.Common;
+using Properties = DRAROTEC.Touch.Resources.Properties;
 using DRAROTEC.Media.Imaging;
-using DRAROTEC.Touch.Windows.Controls;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
-using DRAROTEC.Data;
-using DRAROTEC.Data.Interfaces;
 
 namespace DRAROTEC.Touch.TouchFlowManager
 {
@@ -157,8 +153,8 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
             // These run after the selection at 271, so they replace the header texts the selection
             // handler wrote, showing APPSTR_SELEZ instead of the terminal description.
-            this.TXTBLK_HEADER_MANS.SetText(Resources.APPLBL_TIT_MANSXOPE, Resources.APPSTR_PLACEHOLDER_PARAM1, this.m_OPERAIO.OpeNome, Resources.APPSTR_PLACEHOLDER_PARAM2, Resources.APPSTR_SELEZ);
-            this.TXTBLK_HEADER_LAV.SetText(Resources.APPLBL_TIT_LAVXOPE, Resources.APPSTR_PLACEHOLDER_PARAM1, this.m_OPERAIO.OpeNome, Resources.APPSTR_PLACEHOLDER_PARAM2, Resources.APPSTR_SELEZ);
+            this.TXTBLK_HEADER_MANS.SetText(Properties.Resources.APPLBL_TIT_MANSXOPE, Properties.Resources.APPSTR_PLACEHOLDER_PARAM1, this.m_OPERAIO.OpeNome, Properties.Resources.APPSTR_PLACEHOLDER_PARAM2, Properties.Resources.APPSTR_SELEZ);
+            this.TXTBLK_HEADER_LAV.SetText(Properties.Resources.APPLBL_TIT_LAVXOPE, Properties.Resources.APPSTR_PLACEHOLDER_PARAM1, this.m_OPERAIO.OpeNome, Properties.Resources.APPSTR_PLACEHOLDER_PARAM2, Properties.Resources.APPSTR_SELEZ);
             //---- [STEP 2.fin]
 
 
@@ -320,9 +316,8 @@ namespace DRAROTEC.Touch.TouchFlowManager
                 return;
             }
 
-            // Only TBOX_NOME has a binding in this XAML, and its trigger is Explicit, so the name
-            // reaches OpeNome only here and cancelling leaves it unchanged. The null checks let
-            // unbound fields pass.
+            // These fields are bound with an Explicit trigger, so their values reach the worker
+            // only here and cancelling leaves them unchanged. The null checks let unbound fields pass.
             oBndExRes = this.TBOX_NOME.GetBindingExpression(TextBox.TextProperty);
             if (oBndExRes != null) { oBndExRes.UpdateSource(); }
             oBndExRes = this.TBOX_INDI.GetBindingExpression(TextBox.TextProperty);
@@ -377,7 +372,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
                 // Existing rows for this worker are deleted before the collections are saved
                 // again. If either delete fails, nothing is re-saved.
-                bIsOK = App.ThisApp.HandleData.DeleteCorrId(DataUtility.GetCorrIdSqlCmd(CorrIdSqlCmdTypes.BY_CHILD_ID, CorrAssociazioneTypes.OPERAIO_TERMINALI,
+                bIsOK = App.ThisApp.HandleData.DeleteCorrId(DataUtility.GetCorrIdSqlCmd(CorrIdSqlCmdTypes.BY_CHILD_ID, CorrAssociazioneTypes.OPERAIO_DALTO_ATTIVITA,
                                                                                         string.Empty, this.m_OPERAIO.OpeKey.ToString(), string.Empty),
                                                             base.ResultMessage);
                 bIsOK &= App.ThisApp.HandleData.DeleteCorrId(DataUtility.GetCorrIdSqlCmd(CorrIdSqlCmdTypes.BY_CHILD_ID, CorrAssociazioneTypes.OPERAIO_DALTO_LAVORAZIONI,
@@ -402,7 +397,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
                 {
                     //---- Dialog Applicazione riavviata necessario
                     base.ResultMessage.AppendLine()
-                                      .Append(Resources.USRMSGTXT_RESTART_TF);
+                                      .Append(Properties.Resources.USRMSGTXT_RESTART_TF);
                 }
             }
             else
@@ -411,7 +406,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
                 // message.
                 if (base.ResultMessage.Length == 0)
                 {
-                    base.ResultMessage.Append(Resources.USRMSGTXT_MEM_FAILED);
+                    base.ResultMessage.Append(Properties.Resources.USRMSGTXT_MEM_FAILED);
                 }
             }
 
@@ -432,8 +427,8 @@ namespace DRAROTEC.Touch.TouchFlowManager
             {
                 Microsoft.Win32.OpenFileDialog dlgSelFoto = new Microsoft.Win32.OpenFileDialog();
 
-                dlgSelFoto.Title = Resources.USRMSGTXT_SCEGLI_FOTO_OPE;
-                dlgSelFoto.Filter = Resources.USRMSGTXT_FILTRI_FILE_BMPJPBPNGGIF;
+                dlgSelFoto.Title = Properties.Resources.USRMSGTXT_SCEGLI_FOTO_OPE;
+                dlgSelFoto.Filter = Properties.Resources.USRMSGTXT_FILTRI_FILE_BMPJPBPNGGIF;
                 dlgSelFoto.FilterIndex = 1;
 
                 dlgSelFoto.CheckFileExists = true;
@@ -456,9 +451,9 @@ namespace DRAROTEC.Touch.TouchFlowManager
                     StringBuilder strMessage = new StringBuilder();
                     // APPSTR_PLACEHOLDER_PARAM1 in the user message is replaced by the chosen file
                     // name.
-                    strMessage.Append(im_oEx.UserMessage.Replace(Resources.APPSTR_PLACEHOLDER_PARAM1, dlgSelFoto.FileName));
+                    strMessage.Append(im_oEx.UserMessage.Replace(Properties.Resources.APPSTR_PLACEHOLDER_PARAM1, dlgSelFoto.FileName));
 
-                    App.ThisAppMainWnd.OurMessageBox(strMessage.ToString(), MessageBoxButton.OK);
+                    this.OURMESSAGEBOX.Show(strMessage.ToString(), MessageBoxButton.OK);
                 }
             }
 
@@ -519,8 +514,8 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
 
             //---- [STEP 2.ini] Imposto Texts di Header
-            this.TXTBLK_HEADER_MANS.SetText(Resources.APPLBL_TIT_MANSXOPE, Resources.APPSTR_PLACEHOLDER_PARAM1, this.m_OPERAIO.OpeNome, Resources.APPSTR_PLACEHOLDER_PARAM2, oTERMSEL.ItemDescr);
-            this.TXTBLK_HEADER_LAV.SetText(Resources.APPLBL_TIT_LAVXOPE, Resources.APPSTR_PLACEHOLDER_PARAM1, this.m_OPERAIO.OpeNome, Resources.APPSTR_PLACEHOLDER_PARAM2, oTERMSEL.ItemDescr);
+            this.TXTBLK_HEADER_MANS.SetText(Properties.Resources.APPLBL_TIT_MANSXOPE, Properties.Resources.APPSTR_PLACEHOLDER_PARAM1, this.m_OPERAIO.OpeNome, Properties.Resources.APPSTR_PLACEHOLDER_PARAM2, oTERMSEL.ItemDescr);
+            this.TXTBLK_HEADER_LAV.SetText(Properties.Resources.APPLBL_TIT_LAVXOPE, Properties.Resources.APPSTR_PLACEHOLDER_PARAM1, this.m_OPERAIO.OpeNome, Properties.Resources.APPSTR_PLACEHOLDER_PARAM2, oTERMSEL.ItemDescr);
             //---- [STEP 2.fin]
         }
 

@@ -10,7 +10,7 @@ using DRAROTEC.Touch.Data;
 using DRAROTEC.Touch.Data.Utility;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
 using DRAROTEC.Windows;
-using Resources = DRAROTEC.Touch.Resources.Properties.Resources;
+using Resx = DRAROTEC.Touch.Resources.Properties.Resources;
 
 namespace DRAROTEC.Touch.TouchFlowManager
 {
@@ -200,7 +200,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
                 {
                     FocusManager.SetFocusedElement(this, TBOX_DESCR);
                     // The alert is shown in the box and selected so that typing replaces it.
-                    TBOX_DESCR.Text = Resources.APPSTR_USERINPUT_ALERT_SETDATA;
+                    TBOX_DESCR.Text = Resx.APPSTR_USERINPUT_ALERT_SETDATA;
                     TBOX_DESCR.SelectAll();
 
                     return;
@@ -313,7 +313,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
                 {
                     // Si abilita la differenziazione e si avverte l'utente che deve associare il suo terminale 
                     // al reparto appena creato
-                    base.ResultMessage.AppendLine().Append(Resources.USRMSGTXT_ALERT_CAN_DIFF);
+                    base.ResultMessage.AppendLine().Append(Resx.USRMSGTXT_ALERT_CAN_DIFF);
                 }
             }
             else
@@ -322,7 +322,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
                 // itself.
                 if (base.ResultMessage.Length == 0)
                 {
-                    base.ResultMessage.Append(Resources.USRMSGTXT_MEM_FAILED);
+                    base.ResultMessage.Append(Resx.USRMSGTXT_MEM_FAILED);
                 }
             }
 

@@ -6,17 +6,12 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 
-using DRAROTEC.Common.Log;
 using DRAROTEC.Common.Sys;
 
 using DRAROTEC.Windows;
-using DRAROTEC.Windows.Controls.Pages;
-using DRAROTEC.Windows.Controls.ExtendedControls.Windows;
-using DRAROTEC.Windows.Media;
 
 using DRAROTEC.Touch.Resources.Properties;
 using DRAROTEC.Touch.Data;
-using DRAROTEC.Touch.Windows.Controls;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
 
 using SYS_CONV = DRAROTEC.Common.Sys.Convert;
@@ -72,7 +67,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
             // Combo items are the enum names, and the current state is matched by ItemDescr ==
             // Stato.ToString().
-            ItemBaseList wStatiI40 = new ItemBaseList(Enum.GetNames(typeof(StatiRisorsaI40)), Resources.APPSTR_URIPACK_CMDLNK_GENERICO);
+            ItemBaseList wStatiI40 = new ItemBaseList(Enum.GetNames(typeof(StatiRisorsaI40)), DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_URIPACK_CMDLNK_GENERICO);
             Binding wBinding = new Binding();
             wBinding.Source = wStatiI40;
             CB_STATI.SetBinding(ComboBox.ItemsSourceProperty, wBinding);
@@ -133,11 +128,11 @@ namespace DRAROTEC.Touch.TouchFlowManager
             wSubRisIndWnd.Owner = this;
 
             this.Blur(true);
-            wSubRisIndWnd.ShowDialog();
+            bool? bConfermato = wSubRisIndWnd.ShowDialog();
             this.Blur(false);
 
             // Operazioni in Uscita dalla SubRisorseIndustria40Wnd.
-            if (bIsNuova)
+            if (bIsNuova && bConfermato == true)
             {
                 // The dialog's sensor is linked to this resource through Ris40Cod and appended to
                 // its list.
@@ -179,7 +174,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
                 if (m_RISORSA_I40.Descrizione.Length == 0)
                 {
                     FocusManager.SetFocusedElement(this, TBOX_DESCR);
-                    TBOX_DESCR.Text = Resources.APPSTR_USERINPUT_ALERT_SETDATA;
+                    TBOX_DESCR.Text = DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_USERINPUT_ALERT_SETDATA;
                     TBOX_DESCR.SelectAll();
                     return;
                 }
@@ -193,7 +188,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
                 if (m_RISORSA_I40.IdEsterno < 0)
                 {
                     FocusManager.SetFocusedElement(this, TBOX_ID_ESTERNO);
-                    TBOX_ID_ESTERNO.Text = Resources.APPSTR_USERINPUT_ALERT_SETDATA;
+                    TBOX_ID_ESTERNO.Text = DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_USERINPUT_ALERT_SETDATA;
                     TBOX_ID_ESTERNO.SelectAll();
                     return;
                 }
@@ -201,7 +196,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
             try
             {
-                string sStatoId = ((TouchItemBase)CB_STATI.SelectedItem).ItemDescr;
+                string sStatoId = (CB_STATI.SelectedItem as TouchItemBase)?.ItemDescr;
                 object wStato = SYS_CONV.StringToEnum(typeof(StatiRisorsaI40), sStatoId);
                 if (wStato != null)
                     m_RISORSA_I40.Stato = (StatiRisorsaI40)wStato;
@@ -209,7 +204,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
             catch (InvalidCastException ex)
             {
                 // A cast error is recorded, but the save still goes ahead.
-                base.ResultMessage.Append(Resources.USRMSGTXT_MEM_FAILED_DETT).Append(ex.Message);
+                base.ResultMessage.Append(DRAROTEC.Touch.Resources.Properties.Resources.USRMSGTXT_MEM_FAILED_DETT).Append(ex.Message);
             }
 
             wBindExpr = TBOX_TOKEN.GetBindingExpression(TextBox.TextProperty);
@@ -228,7 +223,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
             // Makes sure a failed save always leaves a message, even when the data layer wrote
             // none.
             if (!bSaveDone && base.ResultMessage.Length == 0)
-                base.ResultMessage.Append(Resources.USRMSGTXT_MEM_FAILED);
+                base.ResultMessage.Append(DRAROTEC.Touch.Resources.Properties.Resources.USRMSGTXT_MEM_FAILED);
 
             this.IsOkAltraClicked = (wBtn.Name == "BTN_OK_ALTRA");
             // Set even when the save failed, so the caller has to check the messages.

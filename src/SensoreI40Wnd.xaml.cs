@@ -4,11 +4,8 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using DRAROTEC.Data;
 using DRAROTEC.Touch.Data;
-using DRAROTEC.Touch.Managers;
 using DRAROTEC.Touch.Resources.Properties;
-using DRAROTEC.Touch.Windows.Controls;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
 using DRAROTEC.Windows;
 

@@ -2,12 +2,9 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using System.Windows.Input;
 using System.Windows.Media;
-using DRAROTEC.Data;
 using DRAROTEC.Touch.Data;
 using DRAROTEC.Touch.Data.Utility;
-using DRAROTEC.Touch.Resources.Properties;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
 using DRAROTEC.Windows;
 using Primitives = System.Windows.Controls.Primitives;
@@ -116,6 +113,9 @@ namespace DRAROTEC.Touch.TouchFlowManager
             this.SetCbModOpSelectedItem(this.m_TERMINALE.ModalitaOperativa);
             this.SetCbWinStateSelectedItem(Enum.GetName(typeof(WindowState), this.m_TERMINALE.WindowState));
             this.SetCbWinSyleSelectedItem(Enum.GetName(typeof(WindowStyle), this.m_TERMINALE.WindowStyle));
+            // A stored text that matches no entry (or a new terminal) gets the first entry, so OK always finds a choice.
+            foreach (ComboBox cb in new ComboBox[] { this.CB_SKIN, this.CB_MODE_OP, this.CB_WIN_STATE, this.CB_WIN_STYLE })
+                if (cb.SelectedIndex < 0) cb.SelectedIndex = 0;
             this.TXTBLK_HEADER_MANS.SetText(DRAROTEC.Touch.Resources.Properties.Resources.APPLBL_TIT_MANSXOPE,
                 DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_PLACEHOLDER_PARAM1, DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_SELEZ,
                 DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_PLACEHOLDER_PARAM2, this.m_TERMINALE.DescrizioneTerminale);
@@ -268,7 +268,10 @@ namespace DRAROTEC.Touch.TouchFlowManager
             // window will receive it a 2nd time and already acquired data will be reset.
             e.Handled = true;
             if (thisButton.Name == "BTN_ANNULLA")
+            {
+                this.DialogResult = false;
                 return;
+            }
 
             // The comparison must run before UpdateData, because UpdateData copies these control
             // values into m_TERMINALE and afterwards they would always be equal. The duration is
@@ -309,6 +312,9 @@ namespace DRAROTEC.Touch.TouchFlowManager
                         DataUtility.GetCorrIdSqlCmd(CorrIdSqlCmdTypes.PurgeByID, CorrAssociazioneTypes.AssociazioneOperaioMansioneTerm, this.m_TERMINALE.TermCod.ToString()), this.ResultMessage);
                 foreach (Operaio2 currOp in App.ThisApp.HandleData.OperaiList)
                 {
+                    // A failed purge stops here, before rows are written on top of the old ones.
+                    if (!flg)
+                        break;
                     // A null entry in the worker list is treated as a failure and stops saving the
                     // associations.
                     if (null == currOp)

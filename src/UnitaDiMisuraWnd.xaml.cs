@@ -7,9 +7,7 @@ using System.Windows.Media;
 
 using DRAROTEC.Windows;
 using DRAROTEC.Touch.Data;
-using DRAROTEC.Touch.Windows.Controls;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
-using DRAROTEC.Touch.Windows;
 using DRAROTEC.Touch.Resources.Properties;
 
 namespace DRAROTEC.Touch.TouchFlowManager

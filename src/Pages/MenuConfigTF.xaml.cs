@@ -1,11 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using DRAROTEC.Touch.Managers;
-using DRAROTEC.Touch.Windows.Controls.UserControls;
-using DRAROTEC.Data;
-using DRAROTEC.Windows;
-using DRAROTEC.Touch.Windows;
 
 namespace DRAROTEC.Touch.TouchFlowManager
 {

@@ -1,6 +1,4 @@
 using System.Windows.Controls;
-using DRAROTEC.Touch.Windows.Common;
-using DRAROTEC.Touch.Windows.Controls.pages;
 
 namespace DRAROTEC.Touch.TouchFlowManager
 {

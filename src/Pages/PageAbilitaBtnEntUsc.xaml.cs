@@ -1,13 +1,10 @@
 using System;
-using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media.Animation;
 using System.Windows.Input;
 using DRAROTEC.Data;
 using DRAROTEC.Touch.Data;
-using DRAROTEC.Touch.Windows.Controls;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
 using DRAROTEC.Windows;
 using Properties = DRAROTEC.Touch.Resources.Properties;
@@ -22,6 +19,10 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
             InitializeComponent();
 
+            // On and off; the state in use (on the first terminal) is shown selected.
+            LB_BTN_ENTUSC.ItemsSource = new ItemBaseList(ItemOnOffTypes.Enabled, ItemOnOffTypes.Disabled);
+            if (App.ThisApp.HandleData.Terminali.Count > 0)
+                LB_BTN_ENTUSC.SelectedIndex = App.ThisApp.HandleData.Terminali[0].ConBottoniEntUsc ? 0 : 1;
             LB_BTN_ENTUSC.Focus();
         }
         #endregion

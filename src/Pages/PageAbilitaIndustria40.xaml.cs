@@ -1,16 +1,10 @@
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using DRAROTEC.Common;
 using DRAROTEC.Touch.Data;
-using DRAROTEC.Touch.Data.DAL;
 using DRAROTEC.Touch.Resources.Properties;
-using DRAROTEC.Touch.Windows.Controls;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
 using DRAROTEC.Windows;
-using Xceed.Wpf.DataGrid;
-using Xceed.Wpf.Toolkit;
 using System.Text;
 
 namespace DRAROTEC.Touch.TouchFlowManager

@@ -1,9 +1,7 @@
 using System;
-using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
 using DRAROTEC.Windows;
@@ -23,6 +21,10 @@ namespace DRAROTEC.Touch.TouchFlowManager
       public PageAbilitaTimerOp()
       {
          InitializeComponent();
+         // On and off; the state in use (on the first terminal) is shown selected.
+         LB_TIMER.ItemsSource = new ItemBaseList(ItemOnOffTypes.ItemTimerOn, ItemOnOffTypes.ItemTimerOff);
+         if (App.ThisApp.HandleData.Terminali.Count > 0)
+            LB_TIMER.SelectedIndex = App.ThisApp.HandleData.Terminali[0].TimerOperazioniAbilitato ? 0 : 1;
          LB_TIMER.Focus();
       }
       private void LB_TIMER_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)

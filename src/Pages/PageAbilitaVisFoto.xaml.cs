@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Text;
 
 using System.Windows;
@@ -6,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using DRAROTEC.Touch.Data;
 using DRAROTEC.Windows;
-using DRAROTEC.Media.Imaging;
 using DRAROTEC.Touch.Resources.Properties;
 
 namespace DRAROTEC.Touch.TouchFlowManager

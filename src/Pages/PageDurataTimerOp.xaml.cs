@@ -1,9 +1,7 @@
 using System;
-using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
 using DRAROTEC.Windows;
@@ -23,6 +21,9 @@ namespace DRAROTEC.Touch.TouchFlowManager
       {
          InitializeComponent();
 
+         // The duration in use (on the first terminal) is shown.
+         if (App.ThisApp.HandleData.Terminali.Count > 0)
+            SLIDER_DURATA_TIMER.Value = App.ThisApp.HandleData.Terminali[0].DurataMaxInattivitaOperatoreInSecondi;
          SLIDER_DURATA_TIMER.Focus();
 
          // A single page-level handler receives clicks from its OurCmdButtons and tells them apart
@@ -44,7 +45,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
          {
             StringBuilder strMsgBuilder = new StringBuilder();
 
-            // Tick snapping at frequency 1 from the default minimum keeps the value whole, so the
+            // Tick snapping at frequency 1 from the whole minimum keeps the value whole, so the
             // prompt shows e.g. "30".
             strMsgBuilder.Append(DRAROTEC.Touch.Resources.Properties.Resources.USRMSGTXT_CONF_DURATA_TIMER).Replace(DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_PLACEHOLDER_PARAM1, SLIDER_DURATA_TIMER.Value.ToString());
 

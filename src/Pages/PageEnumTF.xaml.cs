@@ -1,12 +1,9 @@
 using System;
-using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media.Animation;
 using System.Windows.Input;
 using DRAROTEC.Touch.Data;
-using DRAROTEC.Touch.Windows.Controls;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
 using DRAROTEC.Windows;
 using Properties = DRAROTEC.Touch.Resources.Properties;

@@ -5,19 +5,15 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using System.Windows.Ink;
 using System.Windows.Input;
-using System.Windows.Data;
 using System.ComponentModel;
 
 
 using DRAROTEC.Touch.Windows.Controls.UserControls;
 using DRAROTEC.Touch.Resources.Properties;
-using DRAROTEC.Touch.Managers;
 
 using DRAROTEC.Touch.Data;
 using DRAROTEC.Windows;
-using DRAROTEC.Data.Util;
 using WandCommonView;
 using DRAROTEC.Touch.Windows;
 
@@ -175,6 +171,8 @@ namespace DRAROTEC.Touch.TouchFlowManager {
 			// Both setters raise DescrizioneCount, so the count text follows every filter change.
 			RowLoaded = iRowsLoaded;
 			RowCount = iRowsCount;
+			// The colours are set after the load, so the list sorts again for the state column.
+			LB_COMMESSE.Items.Refresh();
 
 			return(bRet);
 		}
@@ -254,6 +252,11 @@ namespace DRAROTEC.Touch.TouchFlowManager {
 				} catch (System.Reflection.TargetInvocationException ex) {
 					ExceptionsLogManager.WriteLog(ex, System.Reflection.Assembly.GetExecutingAssembly().FullName);
 					USRCTRL_FOTOGALLERY_WND.ResultMessage.Append(ex.Message);
+				} catch (ArgumentOutOfRangeException ex) {
+					ExceptionsLogManager.WriteLog(ex, System.Reflection.Assembly.GetExecutingAssembly().FullName);
+					// Forces the gallery to reopen after a failed photo import.
+					USRCTRL_FOTOGALLERY_WND.LiveAgain = true;
+					USRCTRL_FOTOGALLERY_WND.ResultMessage.Append(DRAROTEC.Touch.Resources.Properties.Resources.USRMSGTXT_NO_IMPORT_FOTO);
 				} catch (OutOfMemoryException ex) {
 					ExceptionsLogManager.WriteLog(ex, System.Reflection.Assembly.GetExecutingAssembly().FullName);
 					USRCTRL_FOTOGALLERY_WND.ResultMessage.Append(DRAROTEC.Touch.Resources.Properties.Resources.USRMSGTXT_OUTOFMEMORY_EXCEPTION);
@@ -399,7 +402,7 @@ namespace DRAROTEC.Touch.TouchFlowManager {
 				return;
 			} else if (CLICKED_BTN.Tag.Equals("BTN_FOTOGRAFIE")) {
 				// true saves the photos and false discards them. null means the window was not
-				// shown or closed without a result, and it leaves everything as it is.
+				// shown or closed without a result: only the pratica lock is released.
 				bool? bResult = ShowFotografie(COMMESSA_SEL);
 				if (bResult == true) {
 					await BLL.Instance.DoSaveFotoAsync(COMMESSA_SEL, m_sbResMsg, true);
@@ -416,6 +419,8 @@ namespace DRAROTEC.Touch.TouchFlowManager {
 							BLL.Instance.UnlockPratica(COMMESSA_SEL);
 						}
 					}
+				} else if (COMMESSA_SEL.IsLockedPratica == true) {
+					BLL.Instance.UnlockPratica(COMMESSA_SEL);
 				}
 				return;
 			} else if (CLICKED_BTN.Tag.Equals("BTN_OLTRE3D")) {

@@ -6,7 +6,6 @@ using System.Windows.Data;
 using System.Windows.Media.Animation;
 using System.Windows.Input;
 using DRAROTEC.Touch.Data;
-using DRAROTEC.Touch.Windows.Controls;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
 using DRAROTEC.Windows;
 using Properties = DRAROTEC.Touch.Resources.Properties;

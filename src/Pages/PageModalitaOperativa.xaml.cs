@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -16,6 +15,11 @@ namespace DRAROTEC.Touch.TouchFlowManager
   public partial class PageModalitaOperativa : Page {
     public PageModalitaOperativa() {
       InitializeComponent();
+
+      // The same modes as TFWnd; the one in use (on the first terminal) is shown selected.
+      LB_MODE_OP.ItemsSource = new Data.ItemBaseList(new string[] { TouchResources.APPSTR_MODALOP_5STELLE, TouchResources.APPSTR_MODALOP_ESTERNA, TouchResources.APPSTR_MODALOP_TIME_MACHINE }, TouchResources.APPSTR_URIPACK_MODAL_OP);
+      LB_MODE_OP.SelectedValuePath = "ItemDescr";
+      if(App.ThisApp.HandleData.Terminali.Count > 0) { LB_MODE_OP.SelectedValue = App.ThisApp.HandleData.Terminali[0].ModalitaOperativa; }
     }
 
     /// <summary>

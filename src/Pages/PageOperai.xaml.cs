@@ -6,7 +6,6 @@ using System.Windows.Input;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
 using DRAROTEC.Touch.Data;
 using DRAROTEC.Windows;
-using DRAROTEC.Touch.Resources.Properties;
 
 namespace DRAROTEC.Touch.TouchFlowManager
 {
@@ -39,14 +38,9 @@ namespace DRAROTEC.Touch.TouchFlowManager
         {
           op.OpeStatusColorString = "sc#1, 1, 0, 0";
         }
-        else if (App.ThisApp.HandleData.GetDataEntrataSenzaUscita(op, false, sb))
+        else if (App.ThisApp.HandleData.GetDataEntrataSenzaUscita(op, false, sb) && op.ExistsEntrataSenzaUscita)
         {
-          // If the lookup succeeds but there is no entry without an exit, the worker keeps
-          // whatever colour it already had.
-          if (op.ExistsEntrataSenzaUscita)
-          {
-            op.OpeStatusColorString = "sc#1, 0.00946, 0.5062, 0";
-          }
+          op.OpeStatusColorString = "sc#1, 0.00946, 0.5062, 0";
         }
         else
         {

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using DRAROTEC.Touch.Data;
-using DRAROTEC.Touch.Windows;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
 using DRAROTEC.Windows;
 using Resx = DRAROTEC.Touch.Resources.Properties.Resources;

@@ -3,15 +3,11 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using DRAROTEC.Common;
 using DRAROTEC.Touch.Data;
 using DRAROTEC.Touch.Data.DAL;
 using DRAROTEC.Touch.Resources.Properties;
-using DRAROTEC.Touch.Windows.Controls;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
 using DRAROTEC.Windows;
-using Xceed.Wpf.Toolkit;
-using Xceed.Wpf.Toolkit.Primitives;
 
 namespace DRAROTEC.Touch.TouchFlowManager
 {
@@ -155,7 +151,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
                 // A failed refresh that reports text counts as the item being gone: the message is
                 // shown and the row removed. A failure with no text still opens the editor.
-                if (UsSys.Refresh(oRisorsaI40Sel, sbErrs, global::DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_BO_DESCR_RIS40) == false && sbErrs.Length > 0)
+                if (Oltre.Refresh(oRisorsaI40Sel, sbErrs, global::DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_BO_DESCR_RIS40) == false && sbErrs.Length > 0)
                 {
                     App.ThisAppMainWnd.OurMessageBox(sbErrs.ToString(), MessageBoxButton.OK);
                     LB_RISORSE_I40.RemoveSelectedItem();

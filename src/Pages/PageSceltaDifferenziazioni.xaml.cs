@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;

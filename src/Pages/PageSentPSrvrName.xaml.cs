@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -19,6 +18,9 @@ namespace DRAROTEC.Touch.TouchFlowManager
         {
             InitializeComponent();
 
+            // The host in use (on the first terminal) is shown.
+            if (App.ThisApp.HandleData.Terminali.Count > 0)
+                this.TBOX_SRVRNAME.Text = App.ThisApp.HandleData.Terminali[0].SentPSrvrName;
             this.TBOX_SRVRNAME.Focus();
 
             this.AddHandler(OurCmdButton.CmdBtnClickEvent, new RoutedEventHandler(this.OnCmdBtnClick));

@@ -3,7 +3,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
-using DRAROTEC.Touch.Managers;
 using DRAROTEC.Touch.Data;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
 using DRAROTEC.Windows;
@@ -21,6 +20,12 @@ namespace DRAROTEC.Touch.TouchFlowManager
         public PageSkin()
         {
             InitializeComponent();
+
+            // The same skins as TFWnd; the one in use (on the first terminal) is shown selected.
+            LB_SKINS.ItemsSource = new ItemBaseList(new string[] { Res.APPSTR_SKIN_DEFENTRYVALUE, Res.APPSTR_SKIN_SELROZO, Res.APPSTR_SKIN_BASIC }, Res.APPSTR_URIPACK_SKIN);
+            LB_SKINS.SelectedValuePath = "ItemDescr";
+            if (App.ThisApp.HandleData.Terminali.Count > 0)
+                LB_SKINS.SelectedValue = App.ThisApp.HandleData.Terminali[0].SkinName;
         }
 
         private void LB_SKINS_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)

@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 
 using DRAROTEC.Touch.Data;
-using OperaioExt = DRAROTEC.Touch.Data.OperaioExtensionMethods;
 using DRAROTEC.Touch.Resources.Properties;
 using DRAROTEC.Data;
 using DRAROTEC.Windows;
@@ -363,8 +362,9 @@ namespace DRAROTEC.Touch.TouchFlowManager
                         m_InsertionRow.CancelEdit();
                     }
                 }
-                // Archiving is disabled while the list shows lavorazioni pairs.
-                XCEED_DG_CELL_CONTEXT_MENU_ARCHIVIA_SEL_CMD.IsEnabled =
+                // Archiving is disabled while the list shows lavorazioni pairs. The menu is taken from the
+                // resources: its named items exist only once WPF has created it.
+                ((MenuItem)((ContextMenu)FindResource("XCEED_DG_CELL_CONTEXT_MENU")).Items[0]).IsEnabled =
                     !App.ThisApp.HandleData.FiltriTimbrature.IsGestioneTimbratureLavorazioni;
                 if (ContinueWithoutSavingCurrentModified())
                 {
@@ -393,10 +393,10 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
         private void PAGE_TIMBRATURE_Initialized(object sender, EventArgs e)
         {
-            (this.XCEED_DATAGRID.ItemsSource as Xceed.Wpf.DataGrid.DataGridCollectionView).SortDescriptions.CollectionChanged +=
+            ((INotifyCollectionChanged)(this.XCEED_DATAGRID.ItemsSource as Xceed.Wpf.DataGrid.DataGridCollectionView).SortDescriptions).CollectionChanged +=
                 new NotifyCollectionChangedEventHandler(XCEED_DATAGRID_SortDescriptionCollectionChanged);
 
-            (this.XCEED_DATAGRID.ItemsSource as Xceed.Wpf.DataGrid.DataGridCollectionView).CollectionChanged +=
+            ((INotifyCollectionChanged)(this.XCEED_DATAGRID.ItemsSource as Xceed.Wpf.DataGrid.DataGridCollectionView)).CollectionChanged +=
                 new NotifyCollectionChangedEventHandler(XCEED_DATAGRID_ItemsCollectionChanged);
 
             if (App.ThisApp.HandleData.FiltriTimbrature.SortDescriptionPropertyName.Length > 0)
@@ -550,6 +550,13 @@ namespace DRAROTEC.Touch.TouchFlowManager
             m_bPopUpFiltriIsOpen = false;
         }
 
+        private void RAD_DATA_INIZIO_Checked(object sender, RoutedEventArgs e)
+        {
+            // Each preset, named after its RAD_ button, sets the Da/A dates. "Scegli" leaves them to the pickers.
+            App.ThisApp.HandleData.FiltriTimbrature.SetPeriodoDataInizio(
+                (PeriodiDataInizio)Enum.Parse(typeof(PeriodiDataInizio), ((FrameworkElement)sender).Name.Substring("RAD_".Length)));
+        }
+
         private void XCEED_DATAGRID_ItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             // Rows added through the insertion row are not recoloured. Every other change
@@ -647,7 +654,13 @@ namespace DRAROTEC.Touch.TouchFlowManager
                 // message.
                 if (!currItem.IsOreLavorazioni && currItem.HasTimbratureCompilateECoerenti)
                 {
-                    Int32 iOpeKey = App.ThisApp.HandleData.OperaiList.GetOperaio(currItem.OpeCod).OpeKey;
+                    // A pair of a worker who is not in the list (deleted) is passed over too.
+                    Operaio2 operaio = App.ThisApp.HandleData.OperaiList.GetOperaio(currItem.OpeCod);
+                    if (operaio == null)
+                    {
+                        continue;
+                    }
+                    Int32 iOpeKey = operaio.OpeKey;
                     if (currItem.IsOrePresenza)
                     {
                         OraPresenza oraPre = new OraPresenza()
@@ -734,7 +747,8 @@ namespace DRAROTEC.Touch.TouchFlowManager
                     currItem.IsDeleted = false;
                 }
             }
-            HasDeleted = false;
+            // Other rows may still be flagged deleted.
+            HasDeleted = XCEED_DATAGRID.Items.OfType<OraBadge>().Any(o => o.IsDeleted);
             XCEED_DATAGRID.SelectedItems.Clear();
         }
 

@@ -6,21 +6,11 @@ using System.Windows.Input;
 using System.Windows.Media.Effects;
 
 
-using DRAROTEC.Common.Log;
-using DRAROTEC.Common.Sys;
 
 using DRAROTEC.Windows;
-using DRAROTEC.Windows.Controls.ExtendedControls;
-using DRAROTEC.Windows.Controls.ExtendedControls.Windows;
 
-using DRAROTEC.Touch.Managers;
 using DRAROTEC.Touch.Data;
-using DRAROTEC.Touch.Windows;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
-using ENUMS = DRAROTEC.Touch.Managers.Enums;
-using COL = DRAROTEC.Touch.Collections;
-using DRAROTEC.Windows.Controls.Pages;
-using DRAROTEC.Touch.Windows.Controls.UserControls.DataGridSource;
 using System.Windows.Controls.Primitives;
 using DRAROTEC.Touch.Resources.Properties;
 
@@ -71,6 +61,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
             }
             else if (e.Key == Key.Delete)
             {
+                m_TipoLavSel = null;
                 DeleteSelectedItem();
             }
         }

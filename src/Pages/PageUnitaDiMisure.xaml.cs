@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using DRAROTEC.Touch.Data;
-using DRAROTEC.Touch.Resources;
 using DRAROTEC.Touch.Windows.Controls.UserControls;
 using DRAROTEC.Windows;
 
@@ -126,7 +125,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
             // Confirmation comes before the dependency check, so the user can confirm and still be
             // refused.
-            if (App.ThisAppMainWnd.OurMessageBox(Properties.Resources.USRMSGTXT_CONF_DEL, MessageBoxButton.YesNo) == MessageBoxResult.No)
+            if (App.ThisAppMainWnd.OurMessageBox(global::DRAROTEC.Touch.Resources.Properties.Resources.USRMSGTXT_CONF_DEL, MessageBoxButton.YesNo) == MessageBoxResult.No)
             {
                 this.LB_UNITA_DI_MISURE.Focus(); // toglie il focus al pulsante annulla
                 return;

@@ -1,10 +1,9 @@
-using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using DRAROTEC.Touch.Data;
-using DRAROTEC.Touch.Resources;
+using Properties = DRAROTEC.Touch.Resources.Properties;
 using DRAROTEC.Windows;
 
 namespace DRAROTEC.Touch.TouchFlowManager

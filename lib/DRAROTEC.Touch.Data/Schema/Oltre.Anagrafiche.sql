@@ -1,0 +1,45 @@
+-- Anagrafiche (ERP database "Oltre"): departments, work types with their departments in order,
+-- units of measure, Industry 4.0 resources and their sensors.
+CREATE TABLE IF NOT EXISTS Reparti (
+   RepCod INTEGER PRIMARY KEY AUTOINCREMENT,
+   Descrizione TEXT NOT NULL DEFAULT '',
+   IsDefault INTEGER NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS TipologieLav (
+   TipoLavCod INTEGER PRIMARY KEY AUTOINCREMENT,
+   Descrizione TEXT NOT NULL DEFAULT '',
+   IsDefault INTEGER NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS RepartiPerTipologiaLav (
+   TipoLavCod INTEGER NOT NULL REFERENCES TipologieLav(TipoLavCod) ON DELETE CASCADE,
+   RepCod INTEGER NOT NULL REFERENCES Reparti(RepCod) ON DELETE CASCADE,
+   RepOrderNumber INTEGER NOT NULL DEFAULT 0,
+   PRIMARY KEY (TipoLavCod, RepCod)
+);
+
+CREATE TABLE IF NOT EXISTS UnitaDiMisura (
+   UmCod INTEGER PRIMARY KEY AUTOINCREMENT,
+   Descrizione TEXT NOT NULL DEFAULT '',
+   Abbreviazione TEXT NOT NULL DEFAULT '',
+   PrezzoUnitario REAL NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS RisorseI40 (
+   Ris40Cod INTEGER PRIMARY KEY AUTOINCREMENT,
+   Descrizione TEXT NOT NULL DEFAULT '',
+   IdEsterno INTEGER NOT NULL DEFAULT 0,
+   Token TEXT NOT NULL DEFAULT '',
+   Stato INTEGER NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS SensoriI40 (
+   Sens40Cod INTEGER PRIMARY KEY AUTOINCREMENT,
+   Ris40Cod INTEGER NOT NULL REFERENCES RisorseI40(Ris40Cod) ON DELETE CASCADE,
+   Descrizione TEXT NOT NULL DEFAULT '',
+   Stato TEXT NOT NULL DEFAULT '',
+   IdEsterno TEXT NOT NULL DEFAULT '',
+   Contatore REAL NOT NULL DEFAULT 0,
+   UmCod INTEGER REFERENCES UnitaDiMisura(UmCod)
+);
