@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -201,6 +202,35 @@ namespace DRAROTEC.Touch.TouchFlowManager
             {
                 this.LB_REPARTI_X_TIPOLAV.RemoveSelectedItem();
             }
+        }
+
+        /// <summary>
+        /// A department is dragged from the available ones (LB_REPARTI) into those of the work type, or within
+        /// these to change its place in the sequence.
+        /// </summary>
+        private void LB_REPARTI_PreviewMouseMove(object sender, MouseEventArgs e)
+        {
+            ListBox lb = (ListBox)sender;
+            if (e.LeftButton == MouseButtonState.Pressed && lb.SelectedItem is Reparto)
+                DragDrop.DoDragDrop(lb, lb.SelectedItem, DragDropEffects.Move);
+        }
+
+        private void LB_REPARTI_X_TIPOLAV_Drop(object sender, DragEventArgs e)
+        {
+            Reparto reparto = e.Data.GetData(typeof(Reparto)) as Reparto;
+            if (reparto == null)
+                return;
+            // The department over which it is dropped gives the place; elsewhere it goes last.
+            FrameworkElement target = e.OriginalSource as FrameworkElement;
+            Reparto over = target == null ? null : target.DataContext as Reparto;
+            Reparti reparti = m_TIPOLAV.RepartiPerTipologiaLav;
+            Reparto present = reparti.FirstOrDefault(r => r.RepCod == reparto.RepCod);
+            if (present != null && present == over)
+                return;
+            if (present != null)
+                reparti.Remove(present);
+            int index = over == null ? -1 : reparti.IndexOf(over);
+            reparti.Insert(index < 0 ? reparti.Count : index, present ?? reparto);
         }
 
         /// <summary>

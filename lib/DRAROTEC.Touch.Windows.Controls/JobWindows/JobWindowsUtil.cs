@@ -51,16 +51,9 @@ namespace DRAROTEC.Touch.Windows.Controls
             return null;
          try
          {
-            BitmapImage bmp = new BitmapImage();
-            bmp.BeginInit();
-            bmp.CacheOption = BitmapCacheOption.OnLoad;
-            bmp.DecodePixelWidth = iLarghezza;
-            bmp.StreamSource = new MemoryStream(immagine);
-            bmp.EndInit();
-            bmp.Freeze();
-            return bmp;
+            return DRAROTEC.Media.Imaging.ImageManager.GetThumbnail(immagine, iLarghezza);
          }
-         catch (NotSupportedException)
+         catch (DRAROTEC.Media.Imaging.ImageManagerException)
          {
             return null;
          }
