@@ -1,6 +1,9 @@
 using System.Text;
 using DRAROTEC.Touch.Data;
 
+// BLL.Instance (the locks) is one for the program, as in App: the tests take turns with it.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DRAROTEC.Touch.Data.Tests
 {
    /// <summary>
