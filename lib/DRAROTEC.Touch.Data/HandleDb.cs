@@ -111,6 +111,26 @@ namespace DRAROTEC.Touch.Data
          return cmd;
       }
 
+      /// <summary>A command inside the transaction tx, its values bound as @p0, @p1, ... in order.</summary>
+      public static SqliteCommand Command(SqliteTransaction tx, string strSql, params object[] values)
+      {
+         SqliteCommand cmd = Command(tx.Connection, strSql, values);
+         cmd.Transaction = tx;
+         return cmd;
+      }
+
+      public static int Exec(SqliteTransaction tx, string strSql, params object[] values)
+      {
+         using (SqliteCommand cmd = Command(tx, strSql, values))
+            return cmd.ExecuteNonQuery();
+      }
+
+      public static object Scalar(SqliteTransaction tx, string strSql, params object[] values)
+      {
+         using (SqliteCommand cmd = Command(tx, strSql, values))
+            return cmd.ExecuteScalar();
+      }
+
       public int Exec(DbTarget target, string strSql, params object[] values)
       {
          using (SqliteConnection conn = Open(target))

@@ -46,11 +46,11 @@ namespace DRAROTEC.Touch.Data
          return RunAnag(sbMsg, (conn, tx) =>
          {
             if (rep.IsNew)
-               rep.RepCod = InsertAnag(conn, tx, "INSERT INTO Reparti (Descrizione, IsDefault) VALUES (@p0, @p1);", rep.Descrizione, rep.IsDefault);
+               rep.RepCod = InsertAnag(tx, "INSERT INTO Reparti (Descrizione, IsDefault) VALUES (@p0, @p1);", rep.Descrizione, rep.IsDefault);
             else
-               ExecAnag(conn, tx, "UPDATE Reparti SET Descrizione = @p0, IsDefault = @p1 WHERE RepCod = @p2;", rep.Descrizione, rep.IsDefault, rep.RepCod);
+               HandleDb.Exec(tx, "UPDATE Reparti SET Descrizione = @p0, IsDefault = @p1 WHERE RepCod = @p2;", rep.Descrizione, rep.IsDefault, rep.RepCod);
             if (rep.IsDefault)
-               ExecAnag(conn, tx, "UPDATE Reparti SET IsDefault = 0 WHERE RepCod <> @p0;", rep.RepCod);
+               HandleDb.Exec(tx, "UPDATE Reparti SET IsDefault = 0 WHERE RepCod <> @p0;", rep.RepCod);
             rep.IsNew = false;
          });
       }
@@ -74,7 +74,7 @@ namespace DRAROTEC.Touch.Data
       /// <summary>Deletes the department, its places in the work types and its links to terminals and to workers' tasks.</summary>
       public bool DeleteReparto(Reparto rep, StringBuilder sbMsg)
       {
-         bool bResult = RunAnag(sbMsg, (conn, tx) => ExecAnag(conn, tx, "DELETE FROM Reparti WHERE RepCod = @p0;", rep.RepCod));
+         bool bResult = RunAnag(sbMsg, (conn, tx) => HandleDb.Exec(tx, "DELETE FROM Reparti WHERE RepCod = @p0;", rep.RepCod));
          if (bResult)
          {
             foreach (TipologiaLav tipo in TipologieLav)
@@ -119,17 +119,17 @@ namespace DRAROTEC.Touch.Data
          return RunAnag(sbMsg, (conn, tx) =>
          {
             if (tipo.IsNew)
-               tipo.TipoLavCod = InsertAnag(conn, tx, "INSERT INTO TipologieLav (Descrizione, IsDefault) VALUES (@p0, @p1);", tipo.Descrizione, tipo.IsDefault);
+               tipo.TipoLavCod = InsertAnag(tx, "INSERT INTO TipologieLav (Descrizione, IsDefault) VALUES (@p0, @p1);", tipo.Descrizione, tipo.IsDefault);
             else
-               ExecAnag(conn, tx, "UPDATE TipologieLav SET Descrizione = @p0, IsDefault = @p1 WHERE TipoLavCod = @p2;", tipo.Descrizione, tipo.IsDefault, tipo.TipoLavCod);
+               HandleDb.Exec(tx, "UPDATE TipologieLav SET Descrizione = @p0, IsDefault = @p1 WHERE TipoLavCod = @p2;", tipo.Descrizione, tipo.IsDefault, tipo.TipoLavCod);
             if (tipo.IsDefault)
-               ExecAnag(conn, tx, "UPDATE TipologieLav SET IsDefault = 0 WHERE TipoLavCod <> @p0;", tipo.TipoLavCod);
-            ExecAnag(conn, tx, "DELETE FROM RepartiPerTipologiaLav WHERE TipoLavCod = @p0;", tipo.TipoLavCod);
+               HandleDb.Exec(tx, "UPDATE TipologieLav SET IsDefault = 0 WHERE TipoLavCod <> @p0;", tipo.TipoLavCod);
+            HandleDb.Exec(tx, "DELETE FROM RepartiPerTipologiaLav WHERE TipoLavCod = @p0;", tipo.TipoLavCod);
             int iOrder = 0;
             foreach (Reparto rep in tipo.RepartiPerTipologiaLav)
             {
                rep.RepOrderNumber4GivenTipologiaLav = ++iOrder;
-               ExecAnag(conn, tx, "INSERT INTO RepartiPerTipologiaLav (TipoLavCod, RepCod, RepOrderNumber) VALUES (@p0, @p1, @p2);", tipo.TipoLavCod, rep.RepCod, iOrder);
+               HandleDb.Exec(tx, "INSERT INTO RepartiPerTipologiaLav (TipoLavCod, RepCod, RepOrderNumber) VALUES (@p0, @p1, @p2);", tipo.TipoLavCod, rep.RepCod, iOrder);
             }
             tipo.IsNew = false;
          });
@@ -161,7 +161,7 @@ namespace DRAROTEC.Touch.Data
 
       public bool DeleteTipologiaLav(TipologiaLav tipo, StringBuilder sbMsg)
       {
-         return RunAnag(sbMsg, (conn, tx) => ExecAnag(conn, tx, "DELETE FROM TipologieLav WHERE TipoLavCod = @p0;", tipo.TipoLavCod));
+         return RunAnag(sbMsg, (conn, tx) => HandleDb.Exec(tx, "DELETE FROM TipologieLav WHERE TipoLavCod = @p0;", tipo.TipoLavCod));
       }
 
       #endregion
@@ -242,10 +242,10 @@ namespace DRAROTEC.Touch.Data
          return RunAnag(sbMsg, (conn, tx) =>
          {
             if (ris.IsNew)
-               ris.Ris40Cod = InsertAnag(conn, tx, "INSERT INTO RisorseI40 (Descrizione, IdEsterno, Token, Stato) VALUES (@p0, @p1, @p2, @p3);",
+               ris.Ris40Cod = InsertAnag(tx, "INSERT INTO RisorseI40 (Descrizione, IdEsterno, Token, Stato) VALUES (@p0, @p1, @p2, @p3);",
                                      ris.Descrizione, ris.IdEsterno, ris.Token, (int)ris.Stato);
             else
-               ExecAnag(conn, tx, "UPDATE RisorseI40 SET Descrizione = @p0, IdEsterno = @p1, Token = @p2, Stato = @p3 WHERE Ris40Cod = @p4;",
+               HandleDb.Exec(tx, "UPDATE RisorseI40 SET Descrizione = @p0, IdEsterno = @p1, Token = @p2, Stato = @p3 WHERE Ris40Cod = @p4;",
                     ris.Descrizione, ris.IdEsterno, ris.Token, (int)ris.Stato, ris.Ris40Cod);
 
             List<string> kept = new List<string>();
@@ -256,17 +256,17 @@ namespace DRAROTEC.Touch.Data
                   kept.Add("@p" + keptCods.Count);
                   keptCods.Add(sens.Sens40Cod);
                }
-            ExecAnag(conn, tx, "DELETE FROM SensoriI40 WHERE Ris40Cod = @p0" + (kept.Count > 0 ? " AND Sens40Cod NOT IN (" + string.Join(", ", kept) + ")" : "") + ";",
+            HandleDb.Exec(tx, "DELETE FROM SensoriI40 WHERE Ris40Cod = @p0" + (kept.Count > 0 ? " AND Sens40Cod NOT IN (" + string.Join(", ", kept) + ")" : "") + ";",
                  keptCods.ToArray());
 
             foreach (SensoreI40 sens in ris.SensoriPerRisorsaI40)
             {
                sens.Ris40Cod = ris.Ris40Cod;
                if (sens.IsNew)
-                  sens.Sens40Cod = InsertAnag(conn, tx, "INSERT INTO SensoriI40 (Ris40Cod, Descrizione, Stato, IdEsterno, Contatore, UmCod) VALUES (@p0, @p1, @p2, @p3, @p4, @p5);",
+                  sens.Sens40Cod = InsertAnag(tx, "INSERT INTO SensoriI40 (Ris40Cod, Descrizione, Stato, IdEsterno, Contatore, UmCod) VALUES (@p0, @p1, @p2, @p3, @p4, @p5);",
                                           sens.Ris40Cod, sens.Descrizione, sens.Stato, sens.IdEsterno, sens.Contatore, sens.UmCod);
                else
-                  ExecAnag(conn, tx, "UPDATE SensoriI40 SET Descrizione = @p0, Stato = @p1, IdEsterno = @p2, Contatore = @p3, UmCod = @p4 WHERE Sens40Cod = @p5;",
+                  HandleDb.Exec(tx, "UPDATE SensoriI40 SET Descrizione = @p0, Stato = @p1, IdEsterno = @p2, Contatore = @p3, UmCod = @p4 WHERE Sens40Cod = @p5;",
                        sens.Descrizione, sens.Stato, sens.IdEsterno, sens.Contatore, sens.UmCod, sens.Sens40Cod);
             }
             ris.IsNew = false;
@@ -284,7 +284,7 @@ namespace DRAROTEC.Touch.Data
       /// <summary>Deletes the resource and its sensors.</summary>
       public bool DeleteRisorsaI40(RisorsaI40 ris, StringBuilder sbMsg)
       {
-         return RunAnag(sbMsg, (conn, tx) => ExecAnag(conn, tx, "DELETE FROM RisorseI40 WHERE Ris40Cod = @p0;", ris.Ris40Cod));
+         return RunAnag(sbMsg, (conn, tx) => HandleDb.Exec(tx, "DELETE FROM RisorseI40 WHERE Ris40Cod = @p0;", ris.Ris40Cod));
       }
 
       #endregion
@@ -303,10 +303,10 @@ namespace DRAROTEC.Touch.Data
          return RunAnag(sbMsg, (conn, tx) =>
          {
             if (um.IsNew)
-               um.UmCod = InsertAnag(conn, tx, "INSERT INTO UnitaDiMisura (Descrizione, Abbreviazione, PrezzoUnitario) VALUES (@p0, @p1, @p2);",
+               um.UmCod = InsertAnag(tx, "INSERT INTO UnitaDiMisura (Descrizione, Abbreviazione, PrezzoUnitario) VALUES (@p0, @p1, @p2);",
                                  um.Descrizione, um.Abbreviazione, um.PrezzoUnitario);
             else
-               ExecAnag(conn, tx, "UPDATE UnitaDiMisura SET Descrizione = @p0, Abbreviazione = @p1, PrezzoUnitario = @p2 WHERE UmCod = @p3;",
+               HandleDb.Exec(tx, "UPDATE UnitaDiMisura SET Descrizione = @p0, Abbreviazione = @p1, PrezzoUnitario = @p2 WHERE UmCod = @p3;",
                     um.Descrizione, um.Abbreviazione, um.PrezzoUnitario, um.UmCod);
             um.IsNew = false;
          });
@@ -330,7 +330,7 @@ namespace DRAROTEC.Touch.Data
 
       public bool DeleteUnitaDiMisura(UnitaDiMisura um, StringBuilder sbMsg)
       {
-         return RunAnag(sbMsg, (conn, tx) => ExecAnag(conn, tx, "DELETE FROM UnitaDiMisura WHERE UmCod = @p0;", um.UmCod));
+         return RunAnag(sbMsg, (conn, tx) => HandleDb.Exec(tx, "DELETE FROM UnitaDiMisura WHERE UmCod = @p0;", um.UmCod));
       }
 
       #endregion
@@ -373,24 +373,11 @@ namespace DRAROTEC.Touch.Data
          }
       }
 
-      private static void ExecAnag(SqliteConnection conn, SqliteTransaction tx, string strSql, params object[] values)
-      {
-         using (SqliteCommand cmd = HandleDb.Command(conn, strSql, values))
-         {
-            cmd.Transaction = tx;
-            cmd.ExecuteNonQuery();
-         }
-      }
-
       /// <summary>Runs an INSERT and gives the code of the new row.</summary>
-      private static int InsertAnag(SqliteConnection conn, SqliteTransaction tx, string strSql, params object[] values)
+      private static int InsertAnag(SqliteTransaction tx, string strSql, params object[] values)
       {
-         ExecAnag(conn, tx, strSql, values);
-         using (SqliteCommand cmd = HandleDb.Command(conn, "SELECT last_insert_rowid();"))
-         {
-            cmd.Transaction = tx;
-            return System.Convert.ToInt32(cmd.ExecuteScalar());
-         }
+         HandleDb.Exec(tx, strSql, values);
+         return System.Convert.ToInt32(HandleDb.Scalar(tx, "SELECT last_insert_rowid();"));
       }
 
       private static bool FailAnag(Exception ex, StringBuilder sbMsg)

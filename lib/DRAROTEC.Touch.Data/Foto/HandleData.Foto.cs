@@ -108,14 +108,13 @@ namespace DRAROTEC.Touch.Data
                   if (F.IsDeleted)
                   {
                      if (!F.IsNew)
-                        ExecSchedaLavori(conn, tr, "DELETE FROM FotoPratiche WHERE FotoKey = @p0", F.FotoKey);
+                        HandleDb.Exec(tr, "DELETE FROM FotoPratiche WHERE FotoKey = @p0", F.FotoKey);
                   }
                   else if (F.IsNew)
-                     using (SqliteCommand cmd = HandleDb.Command(conn,
+                     using (SqliteCommand cmd = HandleDb.Command(tr,
                         "INSERT INTO FotoPratiche (PraCod, NomeFile, Immagine, DataIns) VALUES (@p0, @p1, @p2, @p3); SELECT last_insert_rowid();",
                         strPraCod ?? "", F.NomeFile, F.Immagine ?? File.ReadAllBytes(F.FileTemp), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)))
                      {
-                        cmd.Transaction = tr;
                         F.FotoKey = (long)cmd.ExecuteScalar();
                      }
                }

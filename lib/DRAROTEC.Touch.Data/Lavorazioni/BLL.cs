@@ -160,9 +160,8 @@ namespace DRAROTEC.Touch.Data
             {
                if (string.IsNullOrEmpty(lk.Value))
                   continue;
-               using (SqliteCommand cmd = HandleDb.Command(conn, "SELECT Utente, Macchina, DataOra FROM Blocchi WHERE Tipo = @p0 AND Chiave = @p1;", lk.Key, lk.Value))
+               using (SqliteCommand cmd = HandleDb.Command(tx, "SELECT Utente, Macchina, DataOra FROM Blocchi WHERE Tipo = @p0 AND Chiave = @p1;", lk.Key, lk.Value))
                {
-                  cmd.Transaction = tx;
                   using (SqliteDataReader rdr = cmd.ExecuteReader())
                      if (rdr.Read() && (rdr.GetString(0) != Utente || rdr.GetString(1) != Macchina))
                      {
@@ -171,10 +170,9 @@ namespace DRAROTEC.Touch.Data
                         continue;
                      }
                }
-               using (SqliteCommand cmd = HandleDb.Command(conn, "INSERT OR REPLACE INTO Blocchi (Tipo, Chiave, Utente, Macchina, DataOra) VALUES (@p0, @p1, @p2, @p3, @p4);",
+               using (SqliteCommand cmd = HandleDb.Command(tx, "INSERT OR REPLACE INTO Blocchi (Tipo, Chiave, Utente, Macchina, DataOra) VALUES (@p0, @p1, @p2, @p3, @p4);",
                                                            lk.Key, lk.Value, Utente, Macchina, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)))
                {
-                  cmd.Transaction = tx;
                   cmd.ExecuteNonQuery();
                }
             }

@@ -137,18 +137,18 @@ namespace DRAROTEC.Touch.Data
                if (bSalvaAnagrafiche)
                {
                   if (cli.IsNew && (cli.CliCognome.Length > 0 || cli.CliNome.Length > 0))
-                     cli.CliCod = ExecLav(conn, tx, "INSERT INTO Clienti (CliCognome, CliNome, CliTelefono, CliCellulare) VALUES (@p0, @p1, @p2, @p3); SELECT last_insert_rowid();",
+                     cli.CliCod = HandleDb.Scalar(tx, "INSERT INTO Clienti (CliCognome, CliNome, CliTelefono, CliCellulare) VALUES (@p0, @p1, @p2, @p3); SELECT last_insert_rowid();",
                                        cli.CliCognome, cli.CliNome, cli.CliTelefono, cli.CliCellulare).ToString();
                   else if (!cli.IsNew && !cli.IsLockedByAnotherUser)
-                     ExecLav(conn, tx, "UPDATE Clienti SET CliCognome = @p0, CliNome = @p1, CliTelefono = @p2, CliCellulare = @p3 WHERE CliCod = @p4;",
+                     HandleDb.Scalar(tx, "UPDATE Clienti SET CliCognome = @p0, CliNome = @p1, CliTelefono = @p2, CliCellulare = @p3 WHERE CliCod = @p4;",
                           cli.CliCognome, cli.CliNome, cli.CliTelefono, cli.CliCellulare, ToKeyLav(cli.CliCod));
                   if (vei.CliCod.Length == 0)
                      vei.CliCod = cli.CliCod;
                   if (vei.VeiCod.Length == 0 && (vei.Targa.Length > 0 || vei.Descrizione.Length > 0))
-                     vei.VeiCod = ExecLav(conn, tx, "INSERT INTO Veicoli (Targa, Descrizione, Colore, TipoSmalto, CliCod) VALUES (@p0, @p1, @p2, @p3, @p4); SELECT last_insert_rowid();",
+                     vei.VeiCod = HandleDb.Scalar(tx, "INSERT INTO Veicoli (Targa, Descrizione, Colore, TipoSmalto, CliCod) VALUES (@p0, @p1, @p2, @p3, @p4); SELECT last_insert_rowid();",
                                        vei.Targa, vei.Descrizione, vei.Colore, (int)vei.TipoSmalto, ToKeyLav(vei.CliCod)).ToString();
                   else if (vei.VeiCod.Length > 0)
-                     ExecLav(conn, tx, "UPDATE Veicoli SET Targa = @p0, Descrizione = @p1, Colore = @p2, TipoSmalto = @p3, CliCod = @p4 WHERE VeiCod = @p5;",
+                     HandleDb.Scalar(tx, "UPDATE Veicoli SET Targa = @p0, Descrizione = @p1, Colore = @p2, TipoSmalto = @p3, CliCod = @p4 WHERE VeiCod = @p5;",
                           vei.Targa, vei.Descrizione, vei.Colore, (int)vei.TipoSmalto, ToKeyLav(vei.CliCod), ToKeyLav(vei.VeiCod));
                }
                object[] values = { COMMESSA.StatoPratica, COMMESSA.CuboMagnetico, ToDbLav(COMMESSA.DataEntrata), ToDbLav(COMMESSA.DataPrevistaConsegna),
@@ -156,9 +156,9 @@ namespace DRAROTEC.Touch.Data
                if (COMMESSA.IsNew)
                {
                   int iAnno = (COMMESSA.DataEntrata ?? DateTime.Now).Year;
-                  int iNumero = System.Convert.ToInt32(ExecLav(conn, tx, "SELECT COALESCE(MAX(DocNumero), 0) + 1 FROM Commesse WHERE DocAnno = @p0;", iAnno));
+                  int iNumero = System.Convert.ToInt32(HandleDb.Scalar(tx, "SELECT COALESCE(MAX(DocNumero), 0) + 1 FROM Commesse WHERE DocAnno = @p0;", iAnno));
                   string strPraCod = iAnno + "/" + iNumero;
-                  long lDocCod = (long)ExecLav(conn, tx,
+                  long lDocCod = (long)HandleDb.Scalar(tx,
                      "INSERT INTO Commesse (StatoPratica, CuboMagnetico, DataEntrata, DataPrevistaConsegna, TipoLavCod, RepCodCurrent, RepOrderNumber, VeiCod, CliCod, DocAnno, DocNumero, PraCod) " +
                      "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11); SELECT last_insert_rowid();",
                      values.Concat(new object[] { iAnno, iNumero, strPraCod }).ToArray());
@@ -171,7 +171,7 @@ namespace DRAROTEC.Touch.Data
                }
                else
                {
-                  ExecLav(conn, tx, "UPDATE Commesse SET StatoPratica = @p0, CuboMagnetico = @p1, DataEntrata = @p2, DataPrevistaConsegna = @p3, TipoLavCod = @p4, " +
+                  HandleDb.Scalar(tx, "UPDATE Commesse SET StatoPratica = @p0, CuboMagnetico = @p1, DataEntrata = @p2, DataPrevistaConsegna = @p3, TipoLavCod = @p4, " +
                                  "RepCodCurrent = @p5, RepOrderNumber = @p6, VeiCod = @p7, CliCod = @p8 WHERE DocCod = @p9;",
                        values.Concat(new object[] { ToKeyLav(COMMESSA.SchedaLavori.DocCod) }).ToArray());
                   tx.Commit();
@@ -374,15 +374,6 @@ namespace DRAROTEC.Touch.Data
          T k = new T { CliCod = rdr.GetInt64(i).ToString(), CliCognome = rdr.GetString(i + 1), CliNome = rdr.GetString(i + 2), CliTelefono = rdr.GetString(i + 3), CliCellulare = rdr.GetString(i + 4) };
          k.IsModified = false;
          return k;
-      }
-
-      private static object ExecLav(SqliteConnection conn, SqliteTransaction tx, string strSql, params object[] values)
-      {
-         using (SqliteCommand cmd = HandleDb.Command(conn, strSql, values))
-         {
-            cmd.Transaction = tx;
-            return cmd.ExecuteScalar();
-         }
       }
 
       /// <summary>A code held as text (DocCod, VeiCod, CliCod) as the INTEGER of its column; empty is NULL.</summary>

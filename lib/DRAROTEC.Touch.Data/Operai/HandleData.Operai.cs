@@ -336,10 +336,9 @@ namespace DRAROTEC.Touch.Data
                {
                   if (corr == null)
                      continue;
-                  using (SqliteCommand cmd = HandleDb.Command(conn, "INSERT OR IGNORE INTO CorrispondenzeId (Tipo, Id0, Id1, Id2) VALUES (@p0, @p1, @p2, @p3)",
+                  using (SqliteCommand cmd = HandleDb.Command(tr, "INSERT OR IGNORE INTO CorrispondenzeId (Tipo, Id0, Id1, Id2) VALUES (@p0, @p1, @p2, @p3)",
                                                               (int)corr.Tipo, corr.CorrId0, corr.CorrId1, corr.CorrId2))
                   {
-                     cmd.Transaction = tr;
                      cmd.ExecuteNonQuery();
                   }
                }

@@ -50,23 +50,22 @@ namespace DRAROTEC.Touch.Data
             {
                if (bDelVoci)
                   foreach (VoceSchedaLavori VOCE in VOCI.VociEliminate)
-                     ExecSchedaLavori(conn, tr, "DELETE FROM VociSchedaLavori WHERE VocKey = @p0", VOCE.VocKey);
+                     HandleDb.Exec(tr, "DELETE FROM VociSchedaLavori WHERE VocKey = @p0", VOCE.VocKey);
                foreach (VoceSchedaLavori VOCE in VOCI)
                {
                   if (VOCE == null)
                      continue;
                   if (VOCE.IsNew || VOCE.VocKey == 0)
                   {
-                     using (SqliteCommand cmd = HandleDb.Command(conn,
+                     using (SqliteCommand cmd = HandleDb.Command(tr,
                         "INSERT INTO VociSchedaLavori (DocCod, Descrizione, Quantita, Prezzo, AliqIva, IvaCod, OpeKey) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6); SELECT last_insert_rowid();",
                         strDocCod, VOCE.Descrizione, VOCE.Quantita, VOCE.Prezzo, VOCE.VocAliqIva, VOCE.IvaCod ?? "", VOCE.OpeKey))
                      {
-                        cmd.Transaction = tr;
                         VOCE.VocKey = (long)cmd.ExecuteScalar();
                      }
                   }
                   else if (VOCE.IsModified)
-                     ExecSchedaLavori(conn, tr, "UPDATE VociSchedaLavori SET Descrizione = @p1, Quantita = @p2, Prezzo = @p3, AliqIva = @p4, IvaCod = @p5, OpeKey = @p6 WHERE VocKey = @p0",
+                     HandleDb.Exec(tr, "UPDATE VociSchedaLavori SET Descrizione = @p1, Quantita = @p2, Prezzo = @p3, AliqIva = @p4, IvaCod = @p5, OpeKey = @p6 WHERE VocKey = @p0",
                           VOCE.VocKey, VOCE.Descrizione, VOCE.Quantita, VOCE.Prezzo, VOCE.VocAliqIva, VOCE.IvaCod ?? "", VOCE.OpeKey);
                }
                tr.Commit();
@@ -166,14 +165,6 @@ namespace DRAROTEC.Touch.Data
          }
       }
 
-      private static void ExecSchedaLavori(SqliteConnection conn, SqliteTransaction tr, string strSql, params object[] values)
-      {
-         using (SqliteCommand cmd = HandleDb.Command(conn, strSql, values))
-         {
-            cmd.Transaction = tr;
-            cmd.ExecuteNonQuery();
-         }
-      }
    }
 
    public partial class HandleDb

@@ -116,23 +116,22 @@ namespace DRAROTEC.Touch.Data
                   {
                      bNeedUpdate = true;
                      if (ob.ObaKey != 0)
-                        Exec(conn, tr, "DELETE FROM OreBadge WHERE ObaKey = @p0", ob.ObaKey);
+                        HandleDb.Exec(tr, "DELETE FROM OreBadge WHERE ObaKey = @p0", ob.ObaKey);
                   }
                   else if (ob.ObaKey == 0)
                   {
-                     Exec(conn, tr, "INSERT INTO OreBadge (OpeCod, TipoOre, Causale, Inizio, Fine, Stato, BadgeAttCod, DocAnno, DocNumero) " +
+                     HandleDb.Exec(tr, "INSERT INTO OreBadge (OpeCod, TipoOre, Causale, Inizio, Fine, Stato, BadgeAttCod, DocAnno, DocNumero) " +
                                     "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8)",
                           ob.OpeCod, ob.TipoOre, (int)ob.Causale, ToDb(ob.Inizio, DATETIME_FORMAT), ToDb(ob.Fine, DATETIME_FORMAT),
                           (int)ob.Stato, ob.BadgeAttCod, ob.DocAnno, ob.DocNumero);
-                     using (SqliteCommand cmd = HandleDb.Command(conn, "SELECT last_insert_rowid()"))
+                     using (SqliteCommand cmd = HandleDb.Command(tr, "SELECT last_insert_rowid()"))
                      {
-                        cmd.Transaction = tr;
                         ob.ObaKey = (long)cmd.ExecuteScalar();
                      }
                   }
                   else if (ob.IsModified)
                   {
-                     Exec(conn, tr, "UPDATE OreBadge SET OpeCod = @p0, Inizio = @p1, Fine = @p2, Stato = @p3 WHERE ObaKey = @p4",
+                     HandleDb.Exec(tr, "UPDATE OreBadge SET OpeCod = @p0, Inizio = @p1, Fine = @p2, Stato = @p3 WHERE ObaKey = @p4",
                           ob.OpeCod, ToDb(ob.Inizio, DATETIME_FORMAT), ToDb(ob.Fine, DATETIME_FORMAT), (int)ob.Stato, ob.ObaKey);
                   }
                }
@@ -151,15 +150,6 @@ namespace DRAROTEC.Touch.Data
          }
       }
 
-      private static void Exec(SqliteConnection conn, SqliteTransaction tr, string strSql, params object[] values)
-      {
-         using (SqliteCommand cmd = HandleDb.Command(conn, strSql, values))
-         {
-            cmd.Transaction = tr;
-            cmd.ExecuteNonQuery();
-         }
-      }
-
       /// <summary>Inserts the new presence hours of the list (archived pairs); nothing to do for null.</summary>
       public bool SaveOrePre(List<OraPresenza> listOrePre, StringBuilder sbMsg)
       {
@@ -172,7 +162,7 @@ namespace DRAROTEC.Touch.Data
             {
                foreach (OraPresenza op in listOrePre)
                   if (op != null && op.IsNew)
-                     Exec(conn, tr, "INSERT INTO OrePresenza (OpeKey, DataTimbrature, OraEntrata, MinEntrata, OraUscita, MinUscita) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)",
+                     HandleDb.Exec(tr, "INSERT INTO OrePresenza (OpeKey, DataTimbrature, OraEntrata, MinEntrata, OraUscita, MinUscita) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)",
                           op.OpeKey, ToDb(op.DataTimbrature, DATE_FORMAT), op.OraEntrata, op.MinEntrata, op.OraUscita, op.MinUscita);
                tr.Commit();
             }
@@ -201,7 +191,7 @@ namespace DRAROTEC.Touch.Data
             {
                foreach (OraAzienda oa in listOreAzi)
                   if (oa != null && oa.IsNew)
-                     Exec(conn, tr, "INSERT INTO OreAzienda (OpeKey, DataTimbrature, Ore, Minuti) VALUES (@p0, @p1, @p2, @p3)",
+                     HandleDb.Exec(tr, "INSERT INTO OreAzienda (OpeKey, DataTimbrature, Ore, Minuti) VALUES (@p0, @p1, @p2, @p3)",
                           oa.OpeKey, ToDb(oa.DataTimbrature, DATE_FORMAT), oa.Ore, oa.Minuti);
                tr.Commit();
             }
@@ -313,17 +303,17 @@ namespace DRAROTEC.Touch.Data
             using (SqliteTransaction tr = conn.BeginTransaction())
             {
                string strTab = "\"" + strTabella.Replace("\"", "\"\"") + "\"";
-               Exec(conn, tr, "CREATE TABLE IF NOT EXISTS " + strTab + " (Badge INTEGER NOT NULL, DataOra TEXT NOT NULL, Verso TEXT NOT NULL)");
+               HandleDb.Exec(tr, "CREATE TABLE IF NOT EXISTS " + strTab + " (Badge INTEGER NOT NULL, DataOra TEXT NOT NULL, Verso TEXT NOT NULL)");
                foreach (var row in rows)
                {
                   if (row.Entrata != null)
                   {
-                     Exec(conn, tr, "INSERT INTO " + strTab + " (Badge, DataOra, Verso) VALUES (@p0, @p1, 'E')", row.Badge, ToDb(row.Data.Date + row.Entrata.Value, DATETIME_FORMAT));
+                     HandleDb.Exec(tr, "INSERT INTO " + strTab + " (Badge, DataOra, Verso) VALUES (@p0, @p1, 'E')", row.Badge, ToDb(row.Data.Date + row.Entrata.Value, DATETIME_FORMAT));
                      iCount++;
                   }
                   if (row.Uscita != null)
                   {
-                     Exec(conn, tr, "INSERT INTO " + strTab + " (Badge, DataOra, Verso) VALUES (@p0, @p1, 'U')", row.Badge, ToDb(row.Data.Date + row.Uscita.Value, DATETIME_FORMAT));
+                     HandleDb.Exec(tr, "INSERT INTO " + strTab + " (Badge, DataOra, Verso) VALUES (@p0, @p1, 'U')", row.Badge, ToDb(row.Data.Date + row.Uscita.Value, DATETIME_FORMAT));
                      iCount++;
                   }
                }
@@ -333,7 +323,7 @@ namespace DRAROTEC.Touch.Data
             using (SqliteTransaction tr = conn.BeginTransaction())
             {
                foreach (var row in rows)
-                  Exec(conn, tr, "UPDATE OrePresenza SET Esportata = 1 WHERE OprKey = @p0", row.OprKey);
+                  HandleDb.Exec(tr, "UPDATE OrePresenza SET Esportata = 1 WHERE OprKey = @p0", row.OprKey);
                tr.Commit();
             }
             sbMsg.Append(Res.USRMSGTXT_SELESTA_EXPORT_OK.Replace(Res.APPSTR_PLACEHOLDER_PARAM1, iCount.ToString())
