@@ -7,8 +7,9 @@ using Microsoft.Data.Sqlite;
 
 namespace DRAROTEC.Touch.Data
 {
-   /// <summary>States of the Oltre database as the menus and PageDatabases test them.</summary>
-   public enum StatiDb { UNINITIALIZED, ON_SERVICE, Valido, ValidoDaConvertire, NonValido, NonRaggiungibile }
+   /// <summary>States of the Oltre database as the menus and PageDatabases test them: a good database in use is
+   /// ON_SERVICE for MainWnd and Valido for PageDatabases, one state under two names.</summary>
+   public enum StatiDb { UNINITIALIZED, ON_SERVICE, Valido = ON_SERVICE, ValidoDaConvertire, NonValido, NonRaggiungibile }
 
    /// <summary>How a connection string authenticates: integrated (the terminals) or with the Oltre credentials.</summary>
    public enum DbLogIn { WindowsLogIn, Oltre }

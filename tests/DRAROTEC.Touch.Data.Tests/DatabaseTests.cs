@@ -12,7 +12,7 @@ namespace DRAROTEC.Touch.Data.Tests
          using var t = new TestDb();
          Assert.True(File.Exists(Path.Combine(t.Folder, "TouchFlowManager.db")));
          Assert.True(File.Exists(Path.Combine(t.Folder, "TouchFlow.db")));
-         Assert.Equal(StatiDb.Valido, t.HandleDb.StatoOltreDb);
+         Assert.Equal(StatiDb.ON_SERVICE, t.HandleDb.StatoOltreDb);
       }
 
       [Fact]
@@ -36,7 +36,7 @@ namespace DRAROTEC.Touch.Data.Tests
          Assert.Equal(StatiDb.ValidoDaConvertire, t.HandleDb.StatoOltreDb);
          Assert.True(t.HandleDb.DoConversioneOltreDb(sb));
          Assert.False(t.HandleDb.IsOltreDbDaConvertire("Vecchio", false, sb));
-         Assert.Equal(StatiDb.Valido, t.HandleDb.StatoOltreDb);
+         Assert.Equal(StatiDb.ON_SERVICE, t.HandleDb.StatoOltreDb);
          Assert.Equal("Vecchio", t.HandleDb.GetOltreDbName());
       }
 
