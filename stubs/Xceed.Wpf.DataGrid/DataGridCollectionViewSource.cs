@@ -10,9 +10,11 @@ namespace Xceed.Wpf.DataGrid
 {
    public class DataGridCollectionViewSource : CollectionViewSource
    {
-      public DataGridCollectionViewSource()
+      static DataGridCollectionViewSource()
       {
-         CollectionViewType = typeof(DataGridCollectionView);
+         // CollectionViewType can be set only between BeginInit and EndInit: the grid's view is its default here.
+         CollectionViewTypeProperty.OverrideMetadata(typeof(DataGridCollectionViewSource),
+            new FrameworkPropertyMetadata(typeof(DataGridCollectionView)));
       }
 
       /// <summary>The type of the items; a new item is created from it when no CreatingNewItem handler gives one.</summary>

@@ -125,16 +125,18 @@ namespace DRAROTEC.Touch.Data.Tests
          using var t = new TestDb();
          var sb = new StringBuilder();
          t.HandleDb.Exec(DbTarget.Oltre, "INSERT INTO Operai (OpeKey, OpeCod, OpeNome) VALUES (50, 105, 'Rossi')");
-         Assert.True(t.HandleData.SaveOrePre(new List<OraPresenza> { new OraPresenza { DataTimbrature = Oggi, OraEntrata = 8, MinEntrata = 0, OraUscita = 17, MinUscita = 15, OpeKey = 50, IsNew = true } }, sb));
+         Assert.True(t.HandleData.SaveOrePre(new List<OraPresenza> { new OraPresenza { DataTimbrature = Oggi, OraEntrata = 8, MinEntrata = 0, OraUscita = 17, MinUscita = 15, OpeKey = 50, IsNew = true },
+                                                                     new OraPresenza { DataTimbrature = Oggi, OraEntrata = 22, MinEntrata = 0, OraUscita = 6, MinUscita = 0, OpeKey = 50, IsNew = true } }, sb));
 
          // MainWnd: ExportToSelesta(server = folder of the databases, user, password, database, "", sb).
          Assert.True(t.HandleData.ExportToSelesta(t.Folder, "oltre", "oltre", "Selesta", "", sb), sb.ToString());
-         Assert.Contains("2", sb.ToString());
+         Assert.Contains("4", sb.ToString());
          using (var conn = new SqliteConnection("Data Source=" + Path.Combine(t.Folder, "Selesta.db") + ";Pooling=False"))
          {
             conn.Open();
             using var cmd = new SqliteCommand("SELECT group_concat(Badge || ' ' || DataOra || ' ' || Verso, ',') FROM (SELECT * FROM SelestaTimbrature ORDER BY DataOra)", conn);
-            Assert.Equal($"105 {Oggi:yyyy-MM-dd} 08:00:00 E,105 {Oggi:yyyy-MM-dd} 17:15:00 U", cmd.ExecuteScalar());
+            // The night pair's exit is on the next day.
+            Assert.Equal($"105 {Oggi:yyyy-MM-dd} 08:00:00 E,105 {Oggi:yyyy-MM-dd} 17:15:00 U,105 {Oggi:yyyy-MM-dd} 22:00:00 E,105 {Oggi.AddDays(1):yyyy-MM-dd} 06:00:00 U", cmd.ExecuteScalar());
          }
 
          sb.Clear();

@@ -313,7 +313,9 @@ namespace DRAROTEC.Touch.Data
                   }
                   if (row.Uscita != null)
                   {
-                     HandleDb.Exec(tr, "INSERT INTO " + strTab + " (Badge, DataOra, Verso) VALUES (@p0, @p1, 'U')", row.Badge, ToDb(row.Data.Date + row.Uscita.Value, DATETIME_FORMAT));
+                     // A pair keeps the entry's date: an exit earlier than its entry (a night shift) is on the next day.
+                     DateTime dtUscita = row.Data.Date.AddDays(row.Uscita < row.Entrata ? 1 : 0) + row.Uscita.Value;
+                     HandleDb.Exec(tr, "INSERT INTO " + strTab + " (Badge, DataOra, Verso) VALUES (@p0, @p1, 'U')", row.Badge, ToDb(dtUscita, DATETIME_FORMAT));
                      iCount++;
                   }
                }
