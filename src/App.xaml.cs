@@ -6,6 +6,7 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Windows;
+using System.Windows.Markup;
 
 using DRAROTEC.Touch.Data;
 using LicenceServer;
@@ -68,6 +69,10 @@ namespace DRAROTEC.Touch.TouchFlowManager
       protected override void OnStartup(StartupEventArgs e)
       {
          base.OnStartup(e);
+
+         // Bindings convert with the machine's culture (a price typed "12,50"), not with WPF's default en-US.
+         FrameworkElement.LanguageProperty.OverrideMetadata(typeof(FrameworkElement),
+            new FrameworkPropertyMetadata(XmlLanguage.GetLanguage(CultureInfo.CurrentCulture.IetfLanguageTag)));
 
          // A placeholder stays on screen while MainWnd is built and the databases are prepared.
          m_FakeWindow = new Window { Title = AssemblyProduct, Content = Resx.USRMSGTXT_PLEASE_WAIT, Width = 300, Height = 100,

@@ -123,6 +123,8 @@ namespace DRAROTEC.Touch.TouchFlowManager
             CB_CUBOMGN.SetBinding(ItemsControl.ItemsSourceProperty, binding);
             m_COMMESSA.DataEntrata = DateTime.Now;
             }
+         // Only the cube field that OK reads is shown: the free cubes for a new job, the job's own cube otherwise.
+         (IsNuova ? (UIElement) TBOX_CUBOMGN : CB_CUBOMGN).Visibility = Visibility.Collapsed;
 
          // Bindings use UpdateSourceTrigger=Explicit, so edits reach m_COMMESSA only through the
          // UpdateSource calls in OnCmdBtnClick.
@@ -645,6 +647,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
             LB_OPERAI.ItemsSource = App.ThisApp.HandleData.GetOperaiOrderedByCorrStatus();
             }
          TXTBLK_HEADER_OPE.SetText(DRAROTEC.Touch.Resources.Properties.Resources.APPLBL_TIT_OPEXLAV, DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_PLACEHOLDER_PARAM1, TERMINALE.ItemDescr);
+         OnPropertyChanged("Info");
          }
 
       /// <summary>

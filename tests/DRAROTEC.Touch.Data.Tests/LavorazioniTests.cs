@@ -1,5 +1,6 @@
 using System.Text;
 using DRAROTEC.Touch.Data;
+using DRAROTEC.Touch.Data.Utility;
 using Resx = DRAROTEC.Touch.Resources.Properties.Resources;
 
 namespace DRAROTEC.Touch.Data.Tests
@@ -47,8 +48,12 @@ namespace DRAROTEC.Touch.Data.Tests
          Assert.Equal("0123", c.Cliente.CliTelefono);
          Assert.Equal(Resx.APPSTR_LAV_IN_CORSO, c.StatoPratica);
 
-         // Edited as LavorazioneWnd pushes it: the date first, then its time.
+         // Edited as LavorazioneWnd pushes it: the date first, then its time. The date raises no change of the time,
+         // which would reload the time picker and drop what was typed.
+         var changed = new List<string>();
+         c.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
          c.DataPrevistaConsegna = new DateTime(2025, 3, 12);
+         Assert.DoesNotContain("OraPrevistaConsegna", changed);
          c.OraPrevistaConsegna = new DateTime(2000, 1, 1, 17, 45, 0);
          c.Veicolo.Colore = "Blu";
          Assert.True(t.HandleData.Save(c, sb, true), sb.ToString());
@@ -120,6 +125,40 @@ namespace DRAROTEC.Touch.Data.Tests
          Assert.Equal(NotificheIO.Nessuna, altro.TryLockPratica(sua, 1, 0));
          Assert.True(sua.IsLockOk);
          Assert.True(altro.LockCliente(sua.Cliente, ref infos));
+
+         // PageLavorazioni's order, lock then reload: the client that the other user still holds is not written.
+         altro.UnlockPratica(sua);
+         Assert.False(io.Lock(c, true, true, true, sb));
+         Assert.True(t.HandleData.ReLoadCommessa(c, sb));
+         c.Cliente.CliTelefono = "999";
+         Assert.True(t.HandleData.Save(c, sb, true), sb.ToString());
+         Assert.Equal("", t.HandleDb.Scalar(DbTarget.Oltre, "SELECT CliTelefono FROM Clienti"));
+      }
+
+      /// <summary>LavorazioneWnd in analytic mode: job 1 opened with its worker rows, then a new job with no worker ticked.</summary>
+      [Fact]
+      public void NuovaCommessa_NonEreditaLeCorrispondenzeDellUltimaAperta()
+      {
+         using var t = new TestDb();
+         StringBuilder sb = new StringBuilder();
+         var op = new Operaio2(true) { OpeNome = "Rossi" };
+         Assert.True(t.HandleData.Save(op, sb) && t.HandleData.LoadOperai(LoadTypes.ALL, "", false, sb), sb.ToString());
+         Commessa c1 = NuovaCommessa(t, "AA111AA", new DateTime(2025, 1, 5));
+         var righe = new CCorrispondenzaIdList { new CCorrispondenzaId(CorrAssociazioneTypes.OPERAIO_LAVORAZIONI, "1", op.OpeKey.ToString(), c1.SchedaLavori.DocCod) };
+         Assert.True(t.HandleData.Save(righe, sb), sb.ToString());
+         Assert.True(t.HandleData.LoadCorrispondenzeOperai(CorrAssociazioneTypes.TerminaleOperaioLavoroEffettivo, c1.SchedaLavori.DocCod, sb), sb.ToString());
+
+         t.HandleData.OperaiList.SetHaCorrispondenzeStatus(false);
+         Commessa c2 = NuovaCommessa(t, "BB222BB", new DateTime(2025, 1, 6));
+         Assert.True(t.HandleData.DeleteCorrId(DataUtility.GetCorrIdSqlCmd(CorrIdSqlCmdTypes.AssociazioniTerminaleLavoro, CorrAssociazioneTypes.TerminaleOperaioLavoroEffettivo, "", "", c2.SchedaLavori.DocCod), sb));
+         foreach (Operaio2 o in t.HandleData.OperaiList)
+         {
+            foreach (CCorrispondenzaId corr in o.LavorazioniPerOperaioPerTerminale)
+               corr.CorrId2 = c2.SchedaLavori.DocCod;
+            Assert.True(t.HandleData.Save(o.LavorazioniPerOperaioPerTerminale, sb), sb.ToString());
+         }
+
+         Assert.Equal(c1.SchedaLavori.DocCod, t.HandleDb.Scalar(DbTarget.Touch, "SELECT group_concat(Id2) FROM CorrispondenzeId"));
       }
 
       [Fact]

@@ -57,14 +57,15 @@ namespace DRAROTEC.Touch.Data
       public DateTime? DataEntrata
       {
          get { return m_dtDataEntrata; }
-         set { m_dtDataEntrata = value; OnPropertyChanged("DataEntrata"); OnPropertyChanged("OraEntrata"); }
+         set { m_dtDataEntrata = value; OnPropertyChanged("DataEntrata"); }
       }
       public DateTime? DataPrevistaConsegna
       {
          get { return m_dtDataPrevistaConsegna; }
-         set { m_dtDataPrevistaConsegna = value; OnPropertyChanged("DataPrevistaConsegna"); OnPropertyChanged("OraPrevistaConsegna"); }
+         set { m_dtDataPrevistaConsegna = value; OnPropertyChanged("DataPrevistaConsegna"); }
       }
-      /// <summary>The time of DataEntrata (the time picker): setting it changes only the time, the date stays.</summary>
+      /// <summary>The time of DataEntrata (the time picker): setting it changes only the time, the date stays. A change
+      /// of the date raises no change of the time, so pushing the date picker first keeps the time the user typed.</summary>
       public DateTime? OraEntrata
       {
          get { return m_dtDataEntrata; }

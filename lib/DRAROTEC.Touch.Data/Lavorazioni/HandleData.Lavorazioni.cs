@@ -102,6 +102,9 @@ namespace DRAROTEC.Touch.Data
             COMMESSA.RepartiPerTipologiaLav = c.RepartiPerTipologiaLav;
             COMMESSA.RepartiInSequenza = c.RepartiInSequenza;
             COMMESSA.Veicolo = c.Veicolo;
+            // The reloaded client keeps the lock state that the lock just found.
+            c.Cliente.IsLockedByMe = COMMESSA.Cliente.IsLockedByMe;
+            c.Cliente.IsLockedByAnotherUser = COMMESSA.Cliente.IsLockedByAnotherUser;
             COMMESSA.Cliente = c.Cliente;
             COMMESSA.SchedaLavori.DocAnno = c.SchedaLavori.DocAnno;
             COMMESSA.SchedaLavori.DocNumero = c.SchedaLavori.DocNumero;

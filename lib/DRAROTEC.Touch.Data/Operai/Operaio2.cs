@@ -155,11 +155,20 @@ namespace DRAROTEC.Touch.Data
          return this.FirstOrDefault(op => op != null && op.OpeCod == iOpeCod);
       }
 
+      /// <summary>Ticks or unticks every worker; false starts a new job or department, so the workers' link rows of
+      /// the last one opened go too.</summary>
       public void SetHaCorrispondenzeStatus(bool bHaCorrispondenze)
       {
          foreach (Operaio2 op in this)
             if (op != null)
+            {
                op.HaCorrispondenze = bHaCorrispondenze;
+               if (!bHaCorrispondenze)
+               {
+                  op.LavorazioniPerOperaioPerTerminale.Clear();
+                  op.MansioniPerOperaioPerReparto.Clear();
+               }
+            }
       }
 
       /// <summary>Ticks the workers that have a row of the job on the terminal.</summary>

@@ -44,7 +44,7 @@ namespace DRAROTEC.Touch.Resources.Properties
       public static string USRMSGTXT_ALERT_EXPORT { get { return "Attenzione: modalità operativa 5 Stelle. Verificare che le timbrature da esportare siano complete."; } }
       public static string USRMSGTXT_ALERT_PENDING_MODIFIED { get { return "Ci sono modifiche non salvate che andranno perse. Continuare?"; } }
       public static string USRMSGTXT_ANNULLATA_SELEZ_DB { get { return "Selezione del database ##PARAM1## annullata."; } }
-      public static string USRMSGTXT_AVV_DATE_INCOERENTI { get { return "Le date non sono coerenti:"; } }
+      public static string USRMSGTXT_AVV_DATE_INCOERENTI { get { return "Le date non sono coerenti:##PARAM1##"; } }
       public static string USRMSGTXT_AVV_MSGTXT_CHANGED { get { return "Il testo di un avviso è stato cambiato rispetto a quello predefinito."; } }
       public static string USRMSGTXT_CLIENTE_LOCKED { get { return "Il cliente è in uso da un altro utente."; } }
       public static string USRMSGTXT_CONFERMI { get { return "Confermi?"; } }
