@@ -52,6 +52,29 @@ namespace DRAROTEC.Touch.Data.Tests
       }
 
       [Fact]
+      public void EnumTF_TFWnd_TerminalOptionsComeBackWithTheTerminal()
+      {
+         using var t = new TestDb();
+         AddTerminali(t);
+         StringBuilder sb = new StringBuilder();
+         // Prices shown on all terminals; TFWnd ticks the other three on terminal 1, clears its price and gives it code 7
+         Assert.True(t.HandleData.UpdateEnablePrezzoVocePredefSchedaLav4AllTF(true, sb) && t.HandleData.LoadTerminali(0, sb), sb.ToString());
+         Terminale term = t.HandleData.Terminali[0];
+         term.TermCod = 7;
+         term.TerminaLavAbilitato = term.DurataLavoroAbilitata = term.SpostaLavAbilitato = true;
+         term.VisualizzaPrezziAbilitato = false;
+         Assert.True(t.HandleData.Save(term, sb), sb.ToString());
+         // PageEnumTF
+         Assert.True(t.HandleData.LoadTerminali(0, sb), sb.ToString());
+         Terminale saved = t.HandleData.Terminali.Single(x => x.TermCod == 7), other = t.HandleData.Terminali.Single(x => x.TermCod == 2);
+         Assert.True(saved.TerminaLavAbilitato && saved.DurataLavoroAbilitata && saved.SpostaLavAbilitato && !saved.VisualizzaPrezziAbilitato);
+         Assert.True(!other.TerminaLavAbilitato && !other.DurataLavoroAbilitata && !other.SpostaLavAbilitato && other.VisualizzaPrezziAbilitato);
+         // The page for all terminals reaches terminal 7's own price too
+         Assert.True(t.HandleData.UpdateEnablePrezzoVocePredefSchedaLav4AllTF(true, sb) && t.HandleData.LoadTerminali(0, sb), sb.ToString());
+         Assert.All(t.HandleData.Terminali, x => Assert.True(x.VisualizzaPrezziAbilitato));
+      }
+
+      [Fact]
       public void ConfigAllTF_TerminalSettings_ReachEveryTerminal()
       {
          using var t = new TestDb();

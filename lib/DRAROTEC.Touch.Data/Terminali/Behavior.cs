@@ -28,6 +28,10 @@ namespace DRAROTEC.Touch.Data
       CompletedEnabled = 14,
       Turni24OreEnabled = 15,
       Industria40Enabled = 16,
+      // Options of one terminal (TFWnd), under its TermCod only.
+      TerminaLavEnabled = 17,
+      DurataLavoroEnabled = 18,
+      SpostaLavEnabled = 19,
       DifferenziazioneAttiva = 20,
       DifferenziazioneAnaliticaAttiva = 21,
       DifferenziazioneNonAttiva = 22,

@@ -22,6 +22,18 @@ namespace DRAROTEC.Touch.Data
          { BehaviorIDs.CompletedEnabled, false }, { BehaviorIDs.Turni24OreEnabled, false }, { BehaviorIDs.Industria40Enabled, false }
       };
 
+      /// <summary>
+      /// The options of one terminal (TFWnd): rows of Behaviors under its TermCod, saved and loaded with it. The price
+      /// one is the option of PageVisualizzaPrezzoVociPredef, whose row for all terminals holds where a terminal has none.
+      /// </summary>
+      private static readonly (BehaviorIDs ID, Func<Terminale, bool> Get, Action<Terminale, bool> Set)[] s_OpzioniTerminale =
+      {
+         (BehaviorIDs.TerminaLavEnabled, t => t.TerminaLavAbilitato, (t, b) => t.TerminaLavAbilitato = b),
+         (BehaviorIDs.DurataLavoroEnabled, t => t.DurataLavoroAbilitata, (t, b) => t.DurataLavoroAbilitata = b),
+         (BehaviorIDs.VISUALIZZA_PREZZO_VOCI_PREDEF_SL, t => t.VisualizzaPrezziAbilitato, (t, b) => t.VisualizzaPrezziAbilitato = b),
+         (BehaviorIDs.SpostaLavEnabled, t => t.SpostaLavAbilitato, (t, b) => t.SpostaLavAbilitato = b)
+      };
+
       public Terminali Terminali { get; private set; } = new Terminali();
       /// <summary>The options for all terminals (the on/off pages).</summary>
       public Behaviors UIControlsState { get; private set; } = new Behaviors();
@@ -48,6 +60,7 @@ namespace DRAROTEC.Touch.Data
             List<Terminale> list = iTermCod == 0
                ? Db.Query(DbTarget.Touch, TerminaliSelect + " ORDER BY TermCod", ReadTerminale)
                : Db.Query(DbTarget.Touch, TerminaliSelect + " WHERE TermCod = @p0", ReadTerminale, iTermCod);
+            LoadOpzioniTerminali(list);
             Terminali.Clear();
             foreach (Terminale t in list)
                Terminali.Add(t);
@@ -168,6 +181,7 @@ namespace DRAROTEC.Touch.Data
                Db.Exec(DbTarget.Touch, "INSERT INTO Terminali (TermCod, DescrizioneTerminale, ModalitaOperativa, SkinName, ConBottoniEntUsc, " +
                   "TimerOperazioniAbilitato, DurataMaxInattivitaOperatoreInSecondi, SentPSrvrName, OltreDbConnStr, AssociazioniTermOpeManAbilitate, " +
                   "AssociazioniTermOpeLavAbilitate) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10)", values);
+            SaveOpzioniTerminale(t, t.IsNew ? t.TermCod : t.OriginalTermCod);
             t.IsNew = false;
             t.OriginalTermCod = t.TermCod;
             return true;
@@ -321,7 +335,46 @@ namespace DRAROTEC.Touch.Data
             b = UIControlsState.GetBehavior(id);
          }
          b.Abilitato = bEnable;
-         return Save(b, sbMsg);
+         if (!Save(b, sbMsg))
+            return false;
+         try
+         {
+            // The terminals that hold the option as their own (TFWnd) take the choice too.
+            Db.Exec(DbTarget.Touch, "UPDATE Behaviors SET Abilitato = @p0 WHERE ID = @p1 AND TermCod <> 0", bEnable, (int)id);
+            return true;
+         }
+         catch (Exception ex)
+         {
+            return FailedTerminali(ex, "UpdateOpzione4AllTF", sbMsg);
+         }
+      }
+
+      /// <summary>Sets the options of the terminals from their rows, over the rows for all terminals (TermCod 0).</summary>
+      private void LoadOpzioniTerminali(List<Terminale> list)
+      {
+         foreach (Behavior b in Db.Query(DbTarget.Touch, BehaviorsSelect + " WHERE ID IN (@p0, @p1, @p2, @p3) ORDER BY TermCod <> 0", ReadBehavior,
+                                         Array.ConvertAll(s_OpzioniTerminale, o => (object)(int)o.ID)))
+            foreach (Terminale t in list)
+               if (b.TermCod == 0 || b.TermCod == t.TermCod)
+                  Array.Find(s_OpzioniTerminale, o => o.ID == b.ID).Set(t, b.Abilitato);
+      }
+
+      /// <summary>Writes the options of the terminal as its rows, moved from iOldTermCod; TermCod 0 is the row for all terminals.</summary>
+      private void SaveOpzioniTerminale(Terminale t, int iOldTermCod)
+      {
+         if (t.TermCod == 0)
+            return;
+         using (SqliteConnection conn = Db.Open(DbTarget.Touch))
+         using (SqliteTransaction tx = conn.BeginTransaction())
+         {
+            foreach (var o in s_OpzioniTerminale)
+            {
+               HandleDb.Exec(tx, "DELETE FROM Behaviors WHERE ID = @p0 AND TermCod IN (@p1, @p2) AND TermCod <> 0", (int)o.ID, t.TermCod, iOldTermCod);
+               HandleDb.Exec(tx, "INSERT INTO Behaviors (ID, TermCod, Tipo, Descrizione, Abilitato) VALUES (@p0, @p1, @p2, @p3, @p4)",
+                             (int)o.ID, t.TermCod, (int)BehaviorTypes.OPZIONE, o.ID.ToString(), o.Get(t));
+            }
+            tx.Commit();
+         }
       }
 
       private static Terminale ReadTerminale(SqliteDataReader rdr)

@@ -62,6 +62,12 @@ namespace DRAROTEC.Touch.Data
       /// <summary>Analytic associations worker-task (AssociazioniTermOpeManAbilitate) and worker-job on this terminal.</summary>
       public bool AssociazioniTermOpeManAbilitate { get; set; }
       public bool AssociazioniTermOpeLavAbilitate { get; set; }
+      /// <summary>Options of this terminal (TFWnd), saved with it as its rows of Behaviors: ending and moving jobs, the
+      /// work duration and the price of the predefined items (the option VISUALIZZA_PREZZO_VOCI_PREDEF_SL, for this terminal).</summary>
+      public bool TerminaLavAbilitato { get; set; }
+      public bool DurataLavoroAbilitata { get; set; }
+      public bool VisualizzaPrezziAbilitato { get; set; }
+      public bool SpostaLavAbilitato { get; set; }
 
       /// <summary>Ticked in the lists of the windows that link workers, departments and jobs to the terminals.</summary>
       public bool HaCorrispondenze
