@@ -1,5 +1,6 @@
 using System.Text;
 using DRAROTEC.Touch.Data;
+using DRAROTEC.Touch.Data.Utility;
 using Resx = DRAROTEC.Touch.Resources.Properties.Resources;
 
 namespace DRAROTEC.Touch.Data.Tests
@@ -65,6 +66,33 @@ namespace DRAROTEC.Touch.Data.Tests
          Assert.Equal(new[] { rep.RepCod }, Restart(t).Reparti.Select(r => r.RepCod));
          Assert.True(hd.LoadCorrispondenze(other.TerminaliPerReparto, CorrAssociazioneTypes.REPARTI_TERMINALI, other.RepCod.ToString(), "", "", sb));
          Assert.Empty(other.TerminaliPerReparto);
+      }
+
+      /// <summary>RepartoWnd: department A opened with Rossi's task, then a new one where Rossi is ticked but never selected.</summary>
+      [Fact]
+      public void NewRepartoTakesNoWorkerTaskOfTheLastOneOpened()
+      {
+         using var t = new TestDb();
+         var sb = new StringBuilder();
+         var hd = t.HandleData;
+         var a = new Reparto(true) { Descrizione = "A" };
+         var rossi = new Operaio2(true) { OpeNome = "Rossi" };
+         Assert.True(hd.Save(a, sb) && hd.Save(rossi, sb) && hd.LoadOperai(LoadTypes.ALL, "", false, sb), sb.ToString());
+         var righe = new CCorrispondenzaIdList { new CCorrispondenzaId(CorrAssociazioneTypes.MANSIONI_OPERAI_X_REPARTO, a.RepCod.ToString(), rossi.OpeKey.ToString(), "1") };
+         Assert.True(hd.Save(righe, sb), sb.ToString());
+         Assert.True(hd.LoadCorrispondenzeOperai(CorrAssociazioneTypes.OP_MANSIONI_X_REPARTO, a.RepCod.ToString(), sb), sb.ToString());
+
+         hd.OperaiList.SetHaCorrispondenzeStatus(false);
+         Operaio2 op = Assert.Single(hd.OperaiList);
+         op.HaCorrispondenze = true;
+         var b = new Reparto(true) { Descrizione = "B" };
+         Assert.True(hd.Save(b, sb), sb.ToString());
+         foreach (CCorrispondenzaId corr in op.MansioniPerOperaioPerReparto)
+            corr.CorrId0 = b.RepCod.ToString();
+         Assert.True(hd.DeleteCorrId(DataUtility.GetCorrIdSqlCmd(CorrIdSqlCmdTypes.DELETE_ALL_ID0, CorrAssociazioneTypes.MANSIONI_OPERAI_X_REPARTO, b.RepCod.ToString(), "", ""), sb));
+         Assert.True(hd.Save(op.MansioniPerOperaioPerReparto, sb), sb.ToString());
+
+         Assert.Equal(a.RepCod.ToString(), t.HandleDb.Scalar(DbTarget.Touch, "SELECT group_concat(Id0) FROM CorrispondenzeId"));
       }
 
       [Fact]
