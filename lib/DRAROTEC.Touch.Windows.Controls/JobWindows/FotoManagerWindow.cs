@@ -78,7 +78,8 @@ namespace WandCommonView
             m_TbMsg.Text = Resx.USRMSGTXT_NO_CARTELLA_FOTO;
             return;
          }
-         foreach (string strFile in Directory.GetFiles(strCartella).Where(f => JobWindowsUtil.FiltroImmagini.Split('|')[1].Split(';').Contains("*" + Path.GetExtension(f).ToLowerInvariant())).OrderBy(f => f))
+         string[] estensioni = JobWindowsUtil.FiltroImmagini.Split('|')[1].Split(';');
+         foreach (string strFile in Directory.GetFiles(strCartella).Where(f => estensioni.Contains("*" + Path.GetExtension(f).ToLowerInvariant())).OrderBy(f => f))
          {
             byte[] immagine = null;
             try { immagine = File.ReadAllBytes(strFile); } catch (IOException) { }
