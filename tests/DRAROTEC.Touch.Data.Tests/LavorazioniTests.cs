@@ -133,6 +133,15 @@ namespace DRAROTEC.Touch.Data.Tests
          c.Cliente.CliTelefono = "999";
          Assert.True(t.HandleData.Save(c, sb, true), sb.ToString());
          Assert.Equal("", t.HandleDb.Scalar(DbTarget.Oltre, "SELECT CliTelefono FROM Clienti"));
+
+         // The same with only the vehicle held by the other user: its colour is not written.
+         altro.UnlockCliente(sua.Cliente);
+         Assert.True(altro.Lock(sua, false, true, false, sb));
+         Assert.False(io.Lock(c, true, true, true, sb));
+         Assert.True(t.HandleData.ReLoadCommessa(c, sb));
+         c.Veicolo.Colore = "Rosso";
+         Assert.True(t.HandleData.Save(c, sb, true), sb.ToString());
+         Assert.Equal("", t.HandleDb.Scalar(DbTarget.Oltre, "SELECT Colore FROM Veicoli"));
       }
 
       /// <summary>LavorazioneWnd in analytic mode: job 1 opened with its worker rows, then a new job with no worker ticked.</summary>

@@ -121,7 +121,7 @@ namespace DRAROTEC.Touch.Data
 
       /// <summary>
       /// Saves the job (a new one gets its pratica number and DocCod); with bSalvaAnagrafiche also its client and
-      /// vehicle, which are created when new. A job or client that another user holds locked is not written.
+      /// vehicle, which are created when new. A job, client or existing vehicle that another user holds locked is not written.
       /// </summary>
       public bool Save(Commessa COMMESSA, StringBuilder sbMsg, bool bSalvaAnagrafiche)
       {
@@ -150,7 +150,7 @@ namespace DRAROTEC.Touch.Data
                   if (vei.VeiCod.Length == 0 && (vei.Targa.Length > 0 || vei.Descrizione.Length > 0))
                      vei.VeiCod = HandleDb.Scalar(tx, "INSERT INTO Veicoli (Targa, Descrizione, Colore, TipoSmalto, CliCod) VALUES (@p0, @p1, @p2, @p3, @p4); SELECT last_insert_rowid();",
                                        vei.Targa, vei.Descrizione, vei.Colore, (int)vei.TipoSmalto, ToKeyLav(vei.CliCod)).ToString();
-                  else if (vei.VeiCod.Length > 0)
+                  else if (vei.VeiCod.Length > 0 && !COMMESSA.IsLockedVeicoloByAnotherUser)
                      HandleDb.Scalar(tx, "UPDATE Veicoli SET Targa = @p0, Descrizione = @p1, Colore = @p2, TipoSmalto = @p3, CliCod = @p4 WHERE VeiCod = @p5;",
                           vei.Targa, vei.Descrizione, vei.Colore, (int)vei.TipoSmalto, ToKeyLav(vei.CliCod), ToKeyLav(vei.VeiCod));
                }
