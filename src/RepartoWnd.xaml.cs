@@ -193,8 +193,10 @@ namespace DRAROTEC.Touch.TouchFlowManager
             if (NameBinding != null)
             {
                 // Both bindings are Explicit, so the department changes only when OK is pressed
-                // and is left untouched on cancel.
-                NameBinding.UpdateSource();
+                // and is left untouched on cancel. The alert left in the box by an earlier press
+                // is not pushed as the description.
+                if (TBOX_DESCR.Text != Resx.APPSTR_USERINPUT_ALERT_SETDATA)
+                    NameBinding.UpdateSource();
 
                 if (m_REPARTO.Descrizione.Length == 0)
                 {
@@ -254,6 +256,9 @@ namespace DRAROTEC.Touch.TouchFlowManager
                 // Pass 2 - add new ones
                 foreach (Operaio2 OP in App.ThisApp.HandleData.OperaiList)
                 {
+                    // A failed delete stops here, before links are written on top of the old ones.
+                    if (!bMEMRESULT)
+                        break;
                     // A null worker ends the pass and marks the save as failed.
                     if (OP == null)
                     {

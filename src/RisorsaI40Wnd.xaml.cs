@@ -113,6 +113,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
         private void Blur(bool bDoIt)
         {
             m_blurEffect.Radius = bDoIt ? 30 : 0;
+            this.BRDR_MAIN.Effect = m_blurEffect;
             // Disables the main border while a child dialog is open.
             this.BRDR_MAIN.IsEnabled = !bDoIt;
         }
@@ -170,7 +171,9 @@ namespace DRAROTEC.Touch.TouchFlowManager
             System.Windows.Data.BindingExpression wBindExpr = TBOX_DESCR.GetBindingExpression(TextBox.TextProperty);
             if (wBindExpr != null)
             {
-                wBindExpr.UpdateSource();
+                // The alert left in the box by an earlier press is not pushed as the description.
+                if (TBOX_DESCR.Text != DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_USERINPUT_ALERT_SETDATA)
+                    wBindExpr.UpdateSource();
                 if (m_RISORSA_I40.Descrizione.Length == 0)
                 {
                     FocusManager.SetFocusedElement(this, TBOX_DESCR);
@@ -281,9 +284,10 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
         private void LB_SENSORI_KeyDown(object sender, KeyEventArgs e)
         {
+            // Delete takes the same path as the delete button, which also updates the buttons.
             if (e.Key == Key.Delete)
             {
-                LB_SENSORI_X_RISORSA.RemoveSelectedItem();
+                DEL_SENSORE_Click(sender, e);
             }
         }
 

@@ -104,7 +104,10 @@ namespace DRAROTEC.Touch.TouchFlowManager
             // and an early return leaves the later fields unpushed.
             if (objBindingExpr != null)
             {
-                objBindingExpr.UpdateSource();
+                // The alert left in the box by an earlier press is not pushed, so it is never taken
+                // for a description.
+                if (TBOX_DESCR.Text != DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_USERINPUT_ALERT_SETDATA)
+                    objBindingExpr.UpdateSource();
                 // Only an empty string fails; whitespace passes.
                 if (m_SENSORE_I40.Descrizione.Length == 0)
                 {
@@ -120,7 +123,8 @@ namespace DRAROTEC.Touch.TouchFlowManager
             objBindingExpr = TBOX_ID_ESTERNO.GetBindingExpression(TextBox.TextProperty);
             if (objBindingExpr != null)
             {
-                objBindingExpr.UpdateSource();
+                if (TBOX_ID_ESTERNO.Text != DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_USERINPUT_ALERT_SETDATA)
+                    objBindingExpr.UpdateSource();
                 if (m_SENSORE_I40.IdEsterno.Length == 0)
                 {
                     FocusManager.SetFocusedElement(this, TBOX_ID_ESTERNO);

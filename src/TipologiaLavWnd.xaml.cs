@@ -109,7 +109,9 @@ namespace DRAROTEC.Touch.TouchFlowManager
             // calls, which must run before Save.
             if (objBindingExpr != null)
             {
-                objBindingExpr.UpdateSource();
+                // The alert left in the box by an earlier press is not pushed.
+                if (TBOX_DESCR.Text != DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_USERINPUT_ALERT_SETDATA)
+                    objBindingExpr.UpdateSource();
                 // Only an empty string fails. The alert is written to the box only, not the model.
                 if (m_TIPOLAV.Descrizione.Length == 0)
                 {

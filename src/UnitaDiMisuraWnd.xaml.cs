@@ -74,8 +74,9 @@ namespace DRAROTEC.Touch.TouchFlowManager
             {
                 // The bindings use an explicit update trigger, so typed text reaches the object
                 // only through UpdateSource; the description is pushed and checked before the
-                // other fields.
-                expression.UpdateSource();
+                // other fields. The alert left in the box by an earlier press is not pushed.
+                if (TBOX_DESCR.Text != DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_USERINPUT_ALERT_SETDATA)
+                    expression.UpdateSource();
                 if (m_UNITA_DI_MISURA.Descrizione.Length == 0)
                 {
                     FocusManager.SetFocusedElement(this, TBOX_DESCR);

@@ -126,9 +126,12 @@ namespace DRAROTEC.Touch.TouchFlowManager
          }
 
          // An empty name or re-picking the current database does nothing: no prompt and no
-         // rollback.
+         // rollback. An empty name leaves the database in use as the one held.
          if (m_DB_SEL.Nome.Length == 0)
+         {
+            m_DB_SEL = new DatabaseInfo { Nome = oldDbName };
             return;
+         }
 
          if (m_DB_SEL.Nome == oldDbName)
             return;

@@ -405,6 +405,8 @@ namespace DRAROTEC.Touch.TouchFlowManager {
 				// shown or closed without a result: only the pratica lock is released.
 				bool? bResult = ShowFotografie(COMMESSA_SEL);
 				if (bResult == true) {
+					// m_sbResMsg is shared with ApplicaFiltri, so it is emptied before the photo save.
+					m_sbResMsg.Clear();
 					await BLL.Instance.DoSaveFotoAsync(COMMESSA_SEL, m_sbResMsg, true);
 					if (m_sbResMsg.Length > 0) {
 						App.ThisAppMainWnd.OurMessageBox(m_sbResMsg.ToString(), MessageBoxButton.OK);

@@ -127,10 +127,16 @@ namespace DRAROTEC.Touch.TouchFlowManager
             }
 
             // The item is marked as cancelled and saved rather than removed from the store. Only
-            // then is it taken out of the list shown.
+            // once saved is it taken out of the list shown; a failed save keeps it and says why.
             item.IsCancellato = true;
-            App.ThisApp.HandleData.Save(item, new StringBuilder());
-            LB_ATTIVITA_OPERAI.RemoveItem(item);
+            StringBuilder messages = new StringBuilder();
+            if (App.ThisApp.HandleData.Save(item, messages))
+                LB_ATTIVITA_OPERAI.RemoveItem(item);
+            else
+            {
+                item.IsCancellato = false;
+                App.ThisAppMainWnd.OurMessageBox(messages.Length > 0 ? messages.ToString() : Properties.Resources.USRMSGTXT_MEM_FAILED, MessageBoxButton.OK);
+            }
         }
 
         private void LB_ATTIVITA_OPERAI_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)

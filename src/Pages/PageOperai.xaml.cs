@@ -146,8 +146,15 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
             // segna da eliminare
             op.IsCancellato = true;
-            // The deletion flag is saved before the row leaves the list.
-            App.ThisApp.HandleData.Save(op, new StringBuilder());
+            // The deletion flag is saved before the row leaves the list; a failed save keeps the
+            // row and says why.
+            StringBuilder sbError = new StringBuilder();
+            if (!App.ThisApp.HandleData.Save(op, sbError))
+            {
+                op.IsCancellato = false;
+                App.ThisAppMainWnd.OurMessageBox(sbError.Length > 0 ? sbError.ToString() : DRAROTEC.Touch.Resources.Properties.Resources.USRMSGTXT_MEM_FAILED, MessageBoxButton.OK);
+                return;
+            }
 
             // lo toglie dalla gliglia
             this.LB_OPERAI.RemoveItem(op);

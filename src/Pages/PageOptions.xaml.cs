@@ -88,10 +88,11 @@ namespace DRAROTEC.Touch.TouchFlowManager
                 }
             }
 
-            // A generic message is shown only when a save failed without writing its own.
-            if (values_changed && !res && messages.Length == 0)
+            // A failed save is shown with its own text, or a generic one when it wrote none.
+            if (values_changed && !res)
             {
-                messages.Append(Properties.Resources.USRMSGTXT_MEM_FAILED);
+                if (messages.Length == 0)
+                    messages.Append(Properties.Resources.USRMSGTXT_MEM_FAILED);
                 App.ThisAppMainWnd.OurMessageBox(messages.ToString(), MessageBoxButton.OK);
             }
 

@@ -131,19 +131,27 @@ namespace DRAROTEC.Touch.TouchFlowManager
       }
 
       // Changed only after confirmation, so answering No leaves the behavior untouched.
+      BehaviorIDs oldDiffID = DifferenziazioneCorrente.ID;
       DifferenziazioneCorrente.ID = CurrentDiffID;
       DifferenziazioneCorrente.IsModified = true;
 
       StringBuilder sbError = new StringBuilder();
 
       // Salvo le impostazioni nel DB (senza aggiorna i TouchFlow).
-      if(App.ThisApp.HandleData.Save(DifferenziazioneCorrente, sbError)) {
+      bool bSaved = App.ThisApp.HandleData.Save(DifferenziazioneCorrente, sbError);
+      if(bSaved) {
         // Cerco tutti i terminali che usano la differenziazione analitica ...
         if(CurrentDiffID == BehaviorIDs.DifferenziazioneAnaliticaAttiva) {
           // ... e li aggiorno.
-          App.ThisApp.HandleData.UpdateDiffAnalitiche4AllTF(DoGenerateXML: true, sbError: sbError);
+          bSaved = App.ThisApp.HandleData.UpdateDiffAnalitiche4AllTF(DoGenerateXML: true, sbError: sbError);
         }
+      }
+      else {
+        // The mode not stored stays the one in force, so picking it again saves it again.
+        DifferenziazioneCorrente.ID = oldDiffID;
+      }
 
+      if(bSaved) {
         // Tutto ok.
         sbError.Length = 0;
         // The buffer is emptied just before this, so only the success text is shown even if the
@@ -151,10 +159,12 @@ namespace DRAROTEC.Touch.TouchFlowManager
         sbError.Append(TouchResources.USRMSGTXT_MEM_SET_OK).AppendLine().Append(TouchResources.USRMSGTXT_RESTART_TF);
       }
       else if(sbError.Length == 0){
-        // Generic failure text is used only when Save gave no reason of its own.
+        // Generic failure text is used only when the save or the update gave no reason of its own.
         sbError.Append(TouchResources.USRMSGTXT_MEM_SET_FAILED);
       }
 
+      // The detail text follows the mode now in force.
+      OnPropertyChanged("Dettaglio");
       App.ThisAppMainWnd.OurMessageBox(sbError.ToString(), MessageBoxButton.OK);
     }
 

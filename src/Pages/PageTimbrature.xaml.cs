@@ -101,8 +101,8 @@ namespace DRAROTEC.Touch.TouchFlowManager
         }
 
         /// <summary>
-        /// Dirty flags set by the grid handlers. They are cleared on every load and save, and
-        /// ContinueWithoutSavingCurrentModified checks them.
+        /// Dirty flags set by the grid handlers. They are cleared on every load and successful
+        /// save, and ContinueWithoutSavingCurrentModified checks them.
         /// </summary>
         public bool HasNew { get; set; }
         public bool HasModified { get; set; }
@@ -334,6 +334,9 @@ namespace DRAROTEC.Touch.TouchFlowManager
             {
                 strBldr.AppendLine()
                        .Append(UESstrs.USRMSGTXT_MEM_OK);
+                // The dirty flags are cleared only when every save succeeded: after a failure the
+                // edits stay pending, and OK or leaving the page asks again.
+                this.HasDeleted = this.HasModified = this.HasNew = false;
             }
             if (bNeedUpdate ||
                (ORE_PRE != null && ORE_PRE.Count > 0) ||
@@ -341,8 +344,6 @@ namespace DRAROTEC.Touch.TouchFlowManager
             {
                 LoadOreBadgeDaAssegnare();
             }
-            // The dirty flags are cleared whatever the outcome of the saves.
-            this.HasDeleted = this.HasModified = this.HasNew = false;
             if (strBldr.Length > 0)
             {
                 App.ThisAppMainWnd.OurMessageBox(strBldr.ToString(), MessageBoxButton.OK);
@@ -362,12 +363,12 @@ namespace DRAROTEC.Touch.TouchFlowManager
                         m_InsertionRow.CancelEdit();
                     }
                 }
-                // Archiving is disabled while the list shows lavorazioni pairs. The menu is taken from the
-                // resources: its named items exist only once WPF has created it.
-                ((MenuItem)((ContextMenu)FindResource("XCEED_DG_CELL_CONTEXT_MENU")).Items[0]).IsEnabled =
-                    !App.ThisApp.HandleData.FiltriTimbrature.IsGestioneTimbratureLavorazioni;
                 if (ContinueWithoutSavingCurrentModified())
                 {
+                    // Archiving is disabled while the list shows lavorazioni pairs. The menu is taken from the
+                    // resources: its named items exist only once WPF has created it.
+                    ((MenuItem)((ContextMenu)FindResource("XCEED_DG_CELL_CONTEXT_MENU")).Items[0]).IsEnabled =
+                        !App.ThisApp.HandleData.FiltriTimbrature.IsGestioneTimbratureLavorazioni;
                     LoadOreBadgeDaAssegnare();
                 }
                 else

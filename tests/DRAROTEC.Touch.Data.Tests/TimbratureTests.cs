@@ -88,6 +88,16 @@ namespace DRAROTEC.Touch.Data.Tests
          Assert.Equal(2, list.Count);
          Assert.All(list, o => Assert.Equal(1, o.OpeCod));
          Assert.Equal(new[] { TimeSpan.FromHours(4), TimeSpan.FromHours(4) }, list.Select(o => o.Durata));
+
+         // A save that the database refuses halfway (here at the second new pair) is undone as a whole: the edits stay
+         // pending, and the next OK saves both pairs.
+         list.Add(new OraBadge { OpeCod = 3, Inizio = Oggi.AddHours(8) });
+         list.Add(new OraBadge { OpeCod = 4, Inizio = Oggi.AddHours(8) });
+         t.HandleDb.Exec(DbTarget.Oltre, "CREATE TRIGGER Rifiuta BEFORE INSERT ON OreBadge WHEN NEW.OpeCod = 4 BEGIN SELECT RAISE(ABORT, 'rifiutata'); END");
+         Assert.False(t.HandleData.SaveOreBadge(out _, sb));
+         t.HandleDb.Exec(DbTarget.Oltre, "DROP TRIGGER Rifiuta");
+         Assert.True(t.HandleData.SaveOreBadge(out _, sb), sb.ToString());
+         Assert.Equal(new[] { 1, 1, 3, 4 }, Load(t, 0).Select(o => o.OpeCod).OrderBy(i => i));
       }
 
       [Fact]

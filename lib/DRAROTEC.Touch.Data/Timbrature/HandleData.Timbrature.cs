@@ -103,6 +103,7 @@ namespace DRAROTEC.Touch.Data
       public bool SaveOreBadge(out bool bNeedUpdate, StringBuilder sbMsg)
       {
          bNeedUpdate = false;
+         List<OraBadge> inserted = new List<OraBadge>();
          try
          {
             using (SqliteConnection conn = Db.Open(DbTarget.Oltre))
@@ -128,6 +129,7 @@ namespace DRAROTEC.Touch.Data
                      {
                         ob.ObaKey = (long)cmd.ExecuteScalar();
                      }
+                     inserted.Add(ob);
                   }
                   else if (ob.IsModified)
                   {
@@ -144,6 +146,9 @@ namespace DRAROTEC.Touch.Data
          }
          catch (Exception ex)
          {
+            // The transaction is rolled back, so the pairs inserted in it are new again.
+            foreach (OraBadge ob in inserted)
+               ob.ObaKey = 0;
             ExceptionsLogManager.WriteLog(ex, "HandleData.SaveOreBadge");
             sbMsg.AppendLine(ex.Message);
             return false;
