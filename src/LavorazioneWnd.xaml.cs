@@ -837,8 +837,8 @@ namespace DRAROTEC.Touch.TouchFlowManager
       /// </summary>
       private void BTN_SCHEDALAV_Click (object sender, RoutedEventArgs e)
          {
-         var bIsNew = !m_COMMESSA.IsLockedPraticaByAnotherUser && !m_COMMESSA.IsLockedVeicoloByAnotherUser;
-         SchedaLavoriWnd SCHEDALAVORIWND = new SchedaLavoriWnd(App.ThisApp.HandleData, m_COMMESSA, bIsNew, App.ThisApp.ScalingFactor, true, true, false);
+         var bEditable = !m_COMMESSA.IsLockedPraticaByAnotherUser && !m_COMMESSA.IsLockedVeicoloByAnotherUser;
+         SchedaLavoriWnd SCHEDALAVORIWND = new SchedaLavoriWnd(App.ThisApp.HandleData, m_COMMESSA, bEditable, App.ThisApp.ScalingFactor, true, true, false);
          SCHEDALAVORIWND.Owner = this;
          Blur(true);
          SCHEDALAVORIWND.ShowDialog();

@@ -530,8 +530,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
             // Stop after first fire.
             if (sender is DispatcherTimer)
             {
-                DispatcherTimer dTime = (sender as DispatcherTimer);
-                dTime.Stop();
+                (sender as DispatcherTimer).Stop();
             }
             // Make invisible image and tip relative to db aggregati functions.
             TXTBLK_TIPS_USO_MENU.Visibility = Visibility.Collapsed;
@@ -1161,15 +1160,15 @@ namespace DRAROTEC.Touch.TouchFlowManager
             else if  (CmdBtn.Id == "OPZIONI_FOTO")
             {
                 #region Codice per opzioni foto
-                OpzioniFotoWindow prbar = new OpzioniFotoWindow(App.ThisApp.HandleData, this.SLIDER_4SCALING.Value);
-                prbar.AllowsTransparency = true;
-                prbar.Background = Brushes.Transparent;
+                OpzioniFotoWindow opzioniFotoWnd = new OpzioniFotoWindow(App.ThisApp.HandleData, this.SLIDER_4SCALING.Value);
+                opzioniFotoWnd.AllowsTransparency = true;
+                opzioniFotoWnd.Background = Brushes.Transparent;
                 this.Blur();
-                prbar.ShowDialog();
+                opzioniFotoWnd.ShowDialog();
                 this.UnBlur(true);
-                if (prbar.DialogResult != null)
+                if (opzioniFotoWnd.DialogResult != null)
                 {
-                    if (prbar.DialogResult == true)
+                    if (opzioniFotoWnd.DialogResult == true)
                     {
                         // Focus relativo di msg finale message box.
                         StringBuilder Messages = new StringBuilder();

@@ -78,10 +78,10 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
       private void UpdateControlsValue()
       {
-         StringBuilder strQueryBuilder = new StringBuilder();
+         StringBuilder strMsgBuilder = new StringBuilder();
 
-         strQueryBuilder.Append(DRAROTEC.Touch.Resources.Properties.Resources.USRMSGTXT_DB_IN_USO).Replace(DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_PLACEHOLDER_PARAM1, m_DB_SEL.Nome);
-         TXTBLK_COMANDO.Text = strQueryBuilder.ToString();
+         strMsgBuilder.Append(DRAROTEC.Touch.Resources.Properties.Resources.USRMSGTXT_DB_IN_USO).Replace(DRAROTEC.Touch.Resources.Properties.Resources.APPSTR_PLACEHOLDER_PARAM1, m_DB_SEL.Nome);
+         TXTBLK_COMANDO.Text = strMsgBuilder.ToString();
       }
 
       /// <summary>

@@ -171,21 +171,21 @@ namespace DRAROTEC.Touch.TouchFlowManager
             LB_RISORSE_I40.UnselectAll();
             // Set before the window is created, since its constructor takes no item.
             App.ThisApp.RisorsaI40Sel = oRisorsaI40Sel;
-            RisorsaI40Wnd odrW = new RisorsaI40Wnd(false);
+            RisorsaI40Wnd oRisorsaI40Wnd = new RisorsaI40Wnd(false);
             // Even when the window fails to initialise and is not shown, the item is still
             // reloaded and its messages reported.
-            if (!odrW.HasErrorsOnInit)
+            if (!oRisorsaI40Wnd.HasErrorsOnInit)
             {
-                odrW.Owner = (Window)App.ThisAppMainWnd;
+                oRisorsaI40Wnd.Owner = App.ThisAppMainWnd;
                 App.ThisAppMainWnd.Blur();
-                odrW.ShowDialog();
+                oRisorsaI40Wnd.ShowDialog();
                 App.ThisAppMainWnd.UnBlur(false);
             }
             // Reloads after the dialog so the list shows any edits made there.
             App.ThisApp.HandleData.LoadRisorsaI40Info(oRisorsaI40Sel, sbErrs);
-            if (odrW.HasMessages)
+            if (oRisorsaI40Wnd.HasMessages)
             {
-                App.ThisAppMainWnd.OurMessageBox(odrW.Messages, MessageBoxButton.OK);
+                App.ThisAppMainWnd.OurMessageBox(oRisorsaI40Wnd.Messages, MessageBoxButton.OK);
             }
         }
     }

@@ -15,7 +15,7 @@ using DRAROTEC.Touch.Resources.Properties;
 using DRAROTEC.Data;
 using DRAROTEC.Windows;
 
-using UESstrs = DRAROTEC.Touch.Resources.Properties.Resources;
+using Res = DRAROTEC.Touch.Resources.Properties.Resources;
 using Xceed.Wpf.DataGrid;
 
 namespace DRAROTEC.Touch.TouchFlowManager
@@ -147,13 +147,13 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
             // True only for the two colouring modes. DoNothing and UnDo both lead ElabItem to
             // clear every row's brush.
-            bool bUndo = m_AlternateRowBackgroundActions == AlternateRowBackgroundActions.DoInizio ||
+            bool bDoAlternateRowBackground = m_AlternateRowBackgroundActions == AlternateRowBackgroundActions.DoInizio ||
                          m_AlternateRowBackgroundActions == AlternateRowBackgroundActions.DoOperatore;
             // Reset before any queued ElabItem runs, so the first row in the view gets the first
             // brush.
             m_prevItem = null;
 
-            Action<OraBadge, bool> EF = ElabItem;
+            Action<OraBadge, bool> elabItemAction = ElabItem;
             foreach (OraBadge currItem in XCEED_DATAGRID.Items)
             {
                 if (currItem != null)
@@ -161,9 +161,9 @@ namespace DRAROTEC.Touch.TouchFlowManager
                     // BeginInvoke only queues the calls, at ApplicationIdle and in the view's
                     // current sort order. Each call reads the m_prevItem left by the one before,
                     // so they must run in this order.
-                    XCEED_DATAGRID.Dispatcher.BeginInvoke(EF,
+                    XCEED_DATAGRID.Dispatcher.BeginInvoke(elabItemAction,
                         System.Windows.Threading.DispatcherPriority.ApplicationIdle,
-                        currItem, bUndo);
+                        currItem, bDoAlternateRowBackground);
                 }
             }
         }
@@ -231,7 +231,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
             bool bContinua = true;
             if ((this.HasNew || this.HasModified || this.HasDeleted))
             {
-                if (MessageBoxResult.No == App.ThisAppMainWnd.OurMessageBox(UESstrs.USRMSGTXT_ALERT_PENDING_MODIFIED, MessageBoxButton.YesNo))
+                if (MessageBoxResult.No == App.ThisAppMainWnd.OurMessageBox(Res.USRMSGTXT_ALERT_PENDING_MODIFIED, MessageBoxButton.YesNo))
                 {
                     bContinua = false;
                 }
@@ -288,18 +288,18 @@ namespace DRAROTEC.Touch.TouchFlowManager
             // A positive result means the range start is after its end, and the range is rejected.
             if (App.ThisApp.HandleData.FiltriTimbrature.DaDataInizio.CompareShortDateTo(App.ThisApp.HandleData.FiltriTimbrature.ADataInizio) > 0)
             {
-                strBldr.Append(UESstrs.USRMSGTXT_AVV_DATE_INCOERENTI);
+                strBldr.Append(Res.USRMSGTXT_AVV_DATE_INCOERENTI);
                 StringBuilder strBldrDate = new System.Text.StringBuilder();
                 if (App.ThisApp.HandleData.FiltriTimbrature.DaDataInizio.CompareShortDateTo(App.ThisApp.HandleData.FiltriTimbrature.ADataInizio) > 0)
                 {
                     strBldrDate.AppendLine()
-                               .Append("Da ").Append(UESstrs.APPSTR_DATA_ENTR)
+                               .Append("Da ").Append(Res.APPSTR_DATA_ENTR)
                                .Append("-")
-                               .Append("A ").Append(UESstrs.APPSTR_DATA_ENTR);
+                               .Append("A ").Append(Res.APPSTR_DATA_ENTR);
                 }
                 // The placeholder in the message is replaced with the names of the two date
                 // fields.
-                strBldr.Replace(UESstrs.APPSTR_PLACEHOLDER_PARAM1, strBldrDate.ToString());
+                strBldr.Replace(Res.APPSTR_PLACEHOLDER_PARAM1, strBldrDate.ToString());
             }
 
             if (strBldr.Length > 0)
@@ -333,7 +333,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
                 App.ThisApp.HandleData.SaveOreAzi(ORE_AZI, strBldr))
             {
                 strBldr.AppendLine()
-                       .Append(UESstrs.USRMSGTXT_MEM_OK);
+                       .Append(Res.USRMSGTXT_MEM_OK);
                 // The dirty flags are cleared only when every save succeeded: after a failure the
                 // edits stay pending, and OK or leaving the page asks again.
                 this.HasDeleted = this.HasModified = this.HasNew = false;
@@ -591,11 +591,11 @@ namespace DRAROTEC.Touch.TouchFlowManager
                 {
                     App.ThisApp.HandleData.FiltriTimbrature.SortDescriptionPropertyName = sortDscr.PropertyName;
                     App.ThisApp.HandleData.FiltriTimbrature.SortDescriptionDirection = sortDscr.Direction;
-                    if (sortDscr.PropertyName == UESstrs.APPSTR_XCDG_DATAINIZIO_FIELDNAME)
+                    if (sortDscr.PropertyName == Res.APPSTR_XCDG_DATAINIZIO_FIELDNAME)
                     {
                         m_AlternateRowBackgroundActions = AlternateRowBackgroundActions.DoInizio;
                     }
-                    else if (sortDscr.PropertyName == UESstrs.APPSTR_XCDG_OPERATORE_FIELDNAME)
+                    else if (sortDscr.PropertyName == Res.APPSTR_XCDG_OPERATORE_FIELDNAME)
                     {
                         m_AlternateRowBackgroundActions = AlternateRowBackgroundActions.DoOperatore;
                     }
@@ -640,7 +640,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
             {
                 if (this.XCEED_DATAGRID.HasValidationError)
                 {
-                    App.ThisAppMainWnd.OurMessageBox(UESstrs.USRMSGTXT_ALERT_CORREGGERE_TIMBR, MessageBoxButton.OK);
+                    App.ThisAppMainWnd.OurMessageBox(Res.USRMSGTXT_ALERT_CORREGGERE_TIMBR, MessageBoxButton.OK);
                 }
                 return;
             }

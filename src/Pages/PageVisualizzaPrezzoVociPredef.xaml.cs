@@ -25,10 +25,10 @@ namespace DRAROTEC.Touch.TouchFlowManager
             App.ThisApp.HandleData.LoadUIControlsState(sbErrs);
 
             // SCHEDA
-            var b = App.ThisApp.HandleData.UIControlsState.GetBehavior(BehaviorIDs.VISUALIZZA_PREZZO_VOCI_PREDEF_SL);
-            this.DataContext = b;
+            var behavior = App.ThisApp.HandleData.UIControlsState.GetBehavior(BehaviorIDs.VISUALIZZA_PREZZO_VOCI_PREDEF_SL);
+            this.DataContext = behavior;
 
-            SetSelectedOption(b.Abilitato);
+            SetSelectedOption(behavior.Abilitato);
 
             if (sbErrs.Length > 0)
             {
