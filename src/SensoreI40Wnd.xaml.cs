@@ -177,7 +177,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
             foreach (UnitaDiMisura item in App.ThisApp.HandleData.UnitaDiMisure)
             {
                 if (item == null) continue;
-                if ((int?)item.UmCod == (int?)m_SENSORE_I40.UmCod) 
+                if (item.UmCod == m_SENSORE_I40.UmCod) 
                 {
                     CB_UNITA_MISURA.SelectedItem = item;
                     return;

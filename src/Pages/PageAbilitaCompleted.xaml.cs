@@ -87,8 +87,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
             }
 
             StringBuilder err = new StringBuilder();            
-            bool bRes = App.ThisApp.HandleData.UpdateEnableCompletedVoceSchedaLav4AllTF(bEnable, err);
-            if (bRes)
+            if (App.ThisApp.HandleData.UpdateEnableCompletedVoceSchedaLav4AllTF(bEnable, err))
             {
                 // Clears any text the update wrote, so the success box shows only the saved notice
                 // and the restart notice.

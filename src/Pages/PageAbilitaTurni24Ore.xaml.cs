@@ -100,8 +100,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
             }
 
             StringBuilder err = new StringBuilder();            
-            bool bRes = App.ThisApp.HandleData.UpdateEnableTurni24Ore(bEnable, err);
-            if (bRes)
+            if (App.ThisApp.HandleData.UpdateEnableTurni24Ore(bEnable, err))
             {
                 // Clears any text the update wrote, so the success box shows only the saved notice
                 // and the restart notice.
