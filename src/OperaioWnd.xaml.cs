@@ -151,7 +151,7 @@ namespace DRAROTEC.Touch.TouchFlowManager
 
 
 
-            // These run after the selection at 271, so they replace the header texts the selection
+            // These run after the selection above, so they replace the header texts the selection
             // handler wrote, showing APPSTR_SELEZ instead of the terminal description.
             this.TXTBLK_HEADER_MANS.SetText(Properties.Resources.APPLBL_TIT_MANSXOPE, Properties.Resources.APPSTR_PLACEHOLDER_PARAM1, this.m_OPERAIO.OpeNome, Properties.Resources.APPSTR_PLACEHOLDER_PARAM2, Properties.Resources.APPSTR_SELEZ);
             this.TXTBLK_HEADER_LAV.SetText(Properties.Resources.APPLBL_TIT_LAVXOPE, Properties.Resources.APPSTR_PLACEHOLDER_PARAM1, this.m_OPERAIO.OpeNome, Properties.Resources.APPSTR_PLACEHOLDER_PARAM2, Properties.Resources.APPSTR_SELEZ);

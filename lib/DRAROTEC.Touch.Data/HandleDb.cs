@@ -19,7 +19,7 @@ namespace DRAROTEC.Touch.Data
 
    /// <summary>
    /// Holds the connection strings of the ERP database ("Oltre") and of the terminals' database ("TouchFlow").
-   /// SQLite stands in for SQL Server: a connection string keeps its SQL Server form (Data Source, Initial Catalog,
+   /// The databases are SQLite files, yet a connection string keeps its SQL Server form (Data Source, Initial Catalog,
    /// User ID, Password); its Data Source is the folder that holds the databases and each database is the file
    /// "Initial Catalog".db in it. Only that file goes to SQLite; user and password stay for the callers that read them.
    /// </summary>

@@ -150,11 +150,11 @@ namespace DRAROTEC.Touch.Data.Tests
                             op.OpeCod, iTipo, iCausale, DateTime.Today.ToString("yyyy-MM-dd 08:00:00"), strFine);
 
          Assert.Equal("grigio", Colore());
-         Coppia(0, 0, null);                                        // entry without exit
+         Coppia(0, (int)CausaleTimbratura.Nessuna, null);           // entry without exit
          Assert.Equal("verde", Colore());
          Coppia(0, (int)CausaleTimbratura.OreAssenzaGiornaliera, DateTime.Today.ToString("yyyy-MM-dd 17:00:00"));
          Assert.Equal("rosso", Colore());
-         Coppia(2, 0, null);                                        // company hours in progress
+         Coppia(2, (int)CausaleTimbratura.Nessuna, null);           // company hours in progress
          Assert.Equal("arancio", Colore());
          Assert.Equal("", sb.ToString());
       }

@@ -10,7 +10,7 @@ namespace DRAROTEC.Touch.Data.Tests
       private static readonly DateTime Oggi = DateTime.Today;
 
       /// <summary>A clock-in pair as the terminals write it (OreBadge).</summary>
-      private static void AddPair(TestDb t, int iOpeCod, int iTipo, DateTime? inizio, DateTime? fine, int iStato = 0,
+      private static void AddPair(TestDb t, int iOpeCod, int iTipo, DateTime? inizio, DateTime? fine, int iStato = (int)StatoTimbratura.DaAssegnare,
                                   CausaleTimbratura causale = CausaleTimbratura.Nessuna, int iDocNumero = 0)
       {
          t.HandleDb.Exec(DbTarget.Oltre, "INSERT INTO OreBadge (OpeCod, TipoOre, Causale, Inizio, Fine, Stato, DocAnno, DocNumero) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7)",
