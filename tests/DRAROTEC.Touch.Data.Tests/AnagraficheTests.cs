@@ -8,7 +8,7 @@ namespace DRAROTEC.Touch.Data.Tests
    /// <summary>RepartoWnd/PageReparti, TipologiaLavWnd/PageTipologieLav, RisorsaI40Wnd/SensoreI40Wnd/PageRisorseI40, UnitaDiMisuraWnd/PageUnitaDiMisure.</summary>
    public class AnagraficheTests
    {
-      /// <summary>A job (H-lav's Commesse) in a department, of a work type, in a state.</summary>
+      /// <summary>A job (a row of Commesse) in a department, of a work type, in a state.</summary>
       private static void AddPratica(TestDb t, int iNumero, int? iRepCod, int? iTipoLavCod, string strStato)
       {
          t.HandleDb.Exec(DbTarget.Oltre, "INSERT INTO Commesse (DocAnno, DocNumero, StatoPratica, TipoLavCod, RepCodCurrent) VALUES (2024, @p0, @p1, @p2, @p3);",

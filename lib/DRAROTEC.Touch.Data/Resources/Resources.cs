@@ -1,6 +1,6 @@
 namespace DRAROTEC.Touch.Resources.Properties
 {
-   /// <summary>The program's texts (Italian), as the screens of the first version name them.</summary>
+   /// <summary>The program's texts (Italian), under the names the screens use.</summary>
    public static partial class Resources
    {
       public static string APPSTR_PLACEHOLDER_PARAM1 { get { return "##PARAM1##"; } }
